@@ -66,6 +66,27 @@ namespace ZallaLio.WebDAV
                 return requestPath;
         }
 
+        /// <summary>
+        /// True when the string is neither null nor empty.
+        /// </summary>
+        public static bool HasValue(this string value)
+        {
+            return !string.IsNullOrEmpty(value);
+        }
+
+        public static bool IsNullOrEmpty(this string value)
+        {
+            return string.IsNullOrEmpty(value);
+        }
+
+        /// <summary>
+        /// Culture-invariant, case-insensitive StartsWith; a null string starts with nothing.
+        /// </summary>
+        public static bool StartsWithInvariant(this string value, string start)
+        {
+            return value != null && value.StartsWith(start, StringComparison.InvariantCultureIgnoreCase);
+        }
+
         #endregion // Public Methods
     }
 }

@@ -12,6 +12,7 @@ using ZallaLio.WebDAV.Property;
 using ZallaLio.WebDAV.Exceptions;
 using ZallaLio.WebDAV.ResourceProvider;
 using ZallaLio.WebDAV.Types;
+using EvbeDex.Common.XmlParser;
 
 #endregion
 
@@ -80,9 +81,9 @@ namespace ZallaLio.WebDAV.Commands {
                 }
             }
 
-            // A body that contains only a propfind element leaves the type at None and is rejected
+            // A body that contains only a propfind element leaves the type at Unknown and is rejected
             // here.
-            if (this.requestType == PropFindType.None) {
+            if (this.requestType == PropFindType.Unknown) {
                 throw new WebDAVBadCommandException("Unable to determine PROPFIND request type");
             }
         }
@@ -140,12 +141,12 @@ namespace ZallaLio.WebDAV.Commands {
 					XmlHelper.AddResourceItem(resourceProvider.SelfCollection, this.requestedProperties, writer, this.requestType);
                     // Depth zero lists only the collection itself; any other depth lists its
                     // direct collections and files, with no further recursion.
-                    if (Depth != Depth.Zero) {
+                    if (Depth != WebDAVDepth.CollectionOnly) {
                         foreach (Resources.CollectionResource resource in resourceProvider.CollectionResources) {
 							XmlHelper.AddResourceItem(resource, this.requestedProperties, writer, this.requestType);
                         }
                     }
-                    if (Depth != Depth.Zero) {
+                    if (Depth != WebDAVDepth.CollectionOnly) {
                         foreach (Resources.FileResource resource in resourceProvider.FileResources) {
 							XmlHelper.AddResourceItem(resource, this.requestedProperties, writer, this.requestType);
                         }

@@ -47,7 +47,16 @@ namespace ZallaLio.WebDAV.HelperClasses {
         /// <summary>
         /// Unsopported filter
         /// </summary>
-        UnsupportedFilter
+        UnsupportedFilter,
+
+        // Node kinds of a calendar query filter tree.
+        Comp,
+        TimeRange,
+        Filter,
+        Prop,
+        Text,
+        Param,
+        NotDefined
     }
     #endregion
 }

@@ -52,7 +52,7 @@ namespace ZallaLio.WebDAV.HelperClasses {
                 }
             } catch {
             }
-            String str = "Method: " + Method + ", Path: " + Path + ", IP: " + IP + ", Email: " + email + "\r\nRequest:\r\n" + decodedContent;
+            String str = "Method: " + Method + ", Path: " + Path + ", IP: " + IP + ", Email: " + email + "\r\nHeaders:\r\n" + headers + "\r\nRequest:\r\n" + decodedContent;
             Logging.LogDetailed(str, email, sessionId);
         }
 

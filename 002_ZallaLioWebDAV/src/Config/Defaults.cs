@@ -1,0 +1,4 @@
+namespace ZallaLio.WebDAV.Defaults
+{
+    // Imported by the REPORT commands; nothing in it is used yet.
+}
