@@ -2,6 +2,7 @@ using System;
 using System.Configuration;
 using System.IO;
 using System.Web;
+using System.Web.Hosting;
 using ZallaLio.WebDAV;
 using ZallaLio.WebDAV.Exceptions;
 using ZallaLio.WebDAV.HelperClasses;
@@ -60,6 +61,8 @@ namespace ZallaLio.Web
                 return new AutoDiscoverProvider(e.Context, e.RequestSettings);
             if (path == "webdav/")
                 return new RootProvider(e.Context, e.RequestSettings);
+            if (path == "webdav/cal/" || path == "webdav/ab/")
+                return new ItemProvider(e.Context, e.RequestSettings, HostingEnvironment.MapPath(ConfigurationManager.AppSettings["WebDAVItemsFolder"]));
             throw new WebDAVInvalidPathException("Unknown path: " + e.Path);
         }
 

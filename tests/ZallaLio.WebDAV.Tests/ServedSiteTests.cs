@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using ZallaLio.Tests;
@@ -92,6 +93,56 @@ namespace ZallaLio.WebDAV.Tests
             Assert.Contains("X-Log-Mark=w7-mark", log);
             Assert.Contains("Response (Code 404)", log);
             Assert.DoesNotContain("Authorization", log);
+        }
+
+        [Fact]
+        public void W5_PutGetDeleteItems()
+        {
+            string item = "WebDAV/cal/" + Guid.NewGuid().ToString("N") + ".ics";
+            string text = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nSUMMARY:W5\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+            Assert.Equal(201, (int)site.Send("PUT", item, text, contentType: "text/calendar").StatusCode);
+            var got = site.Send("GET", item);
+            Assert.Equal(200, (int)got.StatusCode);
+            Assert.Equal(text, SiteFixture.Text(got));
+            Assert.Equal(412, (int)site.Send("PUT", item, "changed", header: "If-None-Exists", headerValue: "T").StatusCode);
+            Assert.Equal(412, (int)site.Send("PUT", item, "changed", header: "If-Exists", headerValue: "\"other\"").StatusCode);
+            Assert.Equal(text, SiteFixture.Text(site.Send("GET", item)));
+            Assert.Equal(204, (int)site.Send("PUT", item, text, header: "If-Exists", headerValue: got.Headers.ETag.ToString()).StatusCode);
+            Assert.Equal(204, (int)site.Send("DELETE", item).StatusCode);
+            Assert.Equal(404, (int)site.Send("GET", item).StatusCode);
+            Assert.Equal(404, (int)site.Send("DELETE", item).StatusCode);
+        }
+
+        [Fact]
+        public void W6_Reports()
+        {
+            string run = Guid.NewGuid().ToString("N");
+            foreach (string name in new[] { "a", "b" })
+            {
+                site.Send("PUT", "WebDAV/cal/" + run + name + ".ics", "BEGIN:VCALENDAR\r\nSUMMARY:cal-" + run + name + "\r\nEND:VCALENDAR\r\n");
+                site.Send("PUT", "WebDAV/ab/" + run + name + ".vcf", "BEGIN:VCARD\r\nFN:card-" + run + name + "\r\nEND:VCARD\r\n");
+            }
+            string calMultiget = SiteFixture.Text(site.Send("REPORT", "WebDAV/cal/", "<C:calendar-multiget xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:caldav\"><D:prop><D:getetag/><C:calendar-data/></D:prop><D:href>/WebDAV/cal/" + run + "b.ics</D:href></C:calendar-multiget>", depth: "1"));
+            Assert.Contains("<D:href>/WebDAV/cal/" + run + "b.ics</D:href>", calMultiget);
+            Assert.Contains("cal-" + run + "b", calMultiget);
+            Assert.Contains("<D:getetag>\"", calMultiget);
+            Assert.DoesNotContain(run + "a", calMultiget);
+
+            string abMultiget = SiteFixture.Text(site.Send("REPORT", "WebDAV/ab/", "<B:addressbook-multiget xmlns:D=\"DAV:\" xmlns:B=\"urn:ietf:params:xml:ns:carddav\"><D:prop><D:getetag/><B:address-data/></D:prop><D:href>/WebDAV/ab/" + run + "a.vcf</D:href><D:href>/WebDAV/ab/" + run + "b.vcf</D:href></B:addressbook-multiget>", depth: "1"));
+            Assert.Contains("card-" + run + "a", abMultiget);
+            Assert.Contains("card-" + run + "b", abMultiget);
+            Assert.Contains("<D:getetag>\"", abMultiget);
+
+            var calQuery = site.Send("REPORT", "WebDAV/cal/", "<C:calendar-query xmlns:D=\"DAV:\" xmlns:C=\"urn:ietf:params:xml:ns:caldav\"><D:prop><D:getetag/></D:prop><C:filter><C:comp-filter name=\"VCALENDAR\"><C:comp-filter name=\"VEVENT\"/></C:comp-filter></C:filter></C:calendar-query>", depth: "1");
+            Assert.Equal(207, (int)calQuery.StatusCode);
+            Assert.Contains(run + "a.ics", SiteFixture.Text(calQuery));
+            Assert.Contains(run + "b.ics", SiteFixture.Text(calQuery));
+            Assert.DoesNotContain("calendar-data", SiteFixture.Text(calQuery));
+
+            var abQuery = site.Send("REPORT", "WebDAV/ab/", "<B:addressbook-query xmlns:D=\"DAV:\" xmlns:B=\"urn:ietf:params:xml:ns:carddav\"><D:prop><D:getetag/></D:prop><B:filter/><B:limit><B:nresults>1</B:nresults></B:limit></B:addressbook-query>", depth: "1");
+            Assert.Equal(207, (int)abQuery.StatusCode);
+            Assert.Single(SiteFixture.Text(abQuery).Split(new[] { "<D:response>" }, StringSplitOptions.None).Skip(1));
+            Assert.Equal(400, (int)site.Send("REPORT", "WebDAV/cal/", "<C:free-busy-query xmlns:C=\"urn:ietf:params:xml:ns:caldav\"/>").StatusCode);
         }
     }
 }

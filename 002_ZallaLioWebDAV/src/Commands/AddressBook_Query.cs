@@ -69,6 +69,7 @@ namespace ZallaLio.WebDAV.Commands
 										if (name == "nresults")
 											limit = int.Parse(val);
 									});
+								limitParser.ParseUntil(xtr, "limit");
 								break;
 						}
 						// Returning false lets the parser continue with the following elements.
@@ -134,7 +135,7 @@ namespace ZallaLio.WebDAV.Commands
         {
             // The provider is chosen by the request's folder path, not the file path.
             ResourceProviderBase provider = WebDAVModule.OnGetProvider(new GetProviderRequestArgs(Context.RelativePath(), Context, RequestSettings));
-            var files = provider.FileResources.Where(fr => MeetsQueryFilter(fr)).ToList();
+            var files = provider.FileResources.Where(fr => MeetsQueryFilter(fr)).Take(limit).ToList();
             return ProcessFileResults(files, requestedProperties);
         }
 

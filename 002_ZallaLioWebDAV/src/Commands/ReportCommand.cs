@@ -46,6 +46,10 @@ namespace ZallaLio.WebDAV.Commands
                                 Command = new AddressBook_Multiget(Context, RequestSettings);
                                 Command.Parse();
                                 break;
+                            case "addressbook-query":
+                                Command = new AddressBook_Query(Context, RequestSettings);
+                                Command.Parse();
+                                break;
                         }
                         // Only the first element is examined; any other root name leaves Command
                         // null and Parse throws.
