@@ -77,12 +77,12 @@ namespace ZallaLio.EWS
 
         public static void HandleEmailDeleted(string emailaddress, string path, List<UInt32> uids){
             if (CacheCheck(emailaddress))
-                AddToModificationsList(emailaddress, path, uids, EWSModificationType.Delete);
+                AddToModificationsList(emailaddress, path.Replace('/', '\\'), uids, EWSModificationType.Delete);
         }
 
         public static void HandleEmailModified(string emailaddress, string path, List<uint> uids){
             if (CacheCheck(emailaddress))
-                AddToModificationsList(emailaddress, path, uids, EWSModificationType.Modify);
+                AddToModificationsList(emailaddress, path.Replace('/', '\\'), uids, EWSModificationType.Modify);
         }
 
         /// <summary>
@@ -91,10 +91,10 @@ namespace ZallaLio.EWS
         /// </summary>
         public static void HandleMailboxDeleted(string emailAddress, string path){
             if (CacheCheck(emailAddress)){
-                AddtoFolderModificationsList(emailAddress, path, EWSModificationType.Delete);
+                AddtoFolderModificationsList(emailAddress, path.Replace('/', '\\'), EWSModificationType.Delete);
                 User user;
                 Mailman.Get().GetUser(emailAddress, out user);
-                RemoveFolderIDEntry(emailAddress, user.MailboxPath, path);
+                RemoveFolderIDEntry(emailAddress, user.MailboxPath, path.Replace('/', '\\'));
             }
         }
 
@@ -148,8 +148,8 @@ namespace ZallaLio.EWS
                 try{
                     User user;
                     Mailman.Get().GetUser(emailAddress, out user);
-                    UpdateFolderPath(user.MailboxPath, emailAddress, oldName, newName);
-                    AddtoFolderModificationsList(emailAddress, newName, EWSModificationType.Modify);
+                    UpdateFolderPath(user.MailboxPath, emailAddress, oldName, newName.Replace('/', '\\'));
+                    AddtoFolderModificationsList(emailAddress, newName.Replace('/', '\\'), EWSModificationType.Modify);
                 }
                 catch{
                     ;
@@ -587,7 +587,7 @@ namespace ZallaLio.EWS
             if (CacheCheck(emailAddress)){
                 User user;
                 Mailman.Get().GetUser(emailAddress, out user);
-                AddToModificationsList(emailAddress, folderPath, uids.ToList(), EWSModificationType.Add);
+                AddToModificationsList(emailAddress, folderPath.Replace('/', '\\'), uids.ToList(), EWSModificationType.Add);
             }
         }
 
