@@ -11,7 +11,7 @@ namespace EvbeDex.HyperControls
     /// <summary>
     /// This PostBack event is called whenever a HyperMenu object is clicked. It provides a reference to the clicked object
     /// </summary>
-    public class MenuClickedEventArgs : EventArgs
+    public partial class MenuClickedEventArgs : EventArgs
     {
         /// <summary>
         /// The HyperMenuItem that was clicked

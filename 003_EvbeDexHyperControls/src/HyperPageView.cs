@@ -16,6 +16,11 @@ namespace EvbeDex.HyperControls
     {
         internal bool Selected { get; set; }
 
+        /// <summary>
+        /// Set when a control on this view holds a value the user has still to save.
+        /// </summary>
+        public bool IsCurrentDirty { get; set; }
+
         protected override void Render(HtmlTextWriter writer)
         {
             // Every view is rendered, and unselected views are hidden with display:none so client

@@ -2,7 +2,7 @@ namespace EvbeDex.HyperControls
 {
 	#region Login TextBox
 
-	public class LoginTextBox : Setting
+	public class LoginTextBox : TextSetting
 	{
 		public LoginTextBox()
 			: base()

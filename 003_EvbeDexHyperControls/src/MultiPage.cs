@@ -9,7 +9,7 @@ namespace EvbeDex.HyperControls
 
 	[
 		ToolboxData("<{0}:MultiPage runat=server></{0}:MultiPage>"),
-		ParseChildren(typeof (PageView)),
+		ParseChildren(typeof (HyperPageView)),
 		ToolboxBitmap(typeof (System.Web.UI.WebControls.Image))
 	]
 	public class MultiPage : Control

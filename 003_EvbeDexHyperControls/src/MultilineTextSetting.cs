@@ -112,4 +112,26 @@ namespace EvbeDex.HyperControls
 			TextBox.Focus();
 		}
 	}
+
+	/// <summary>
+	/// A version of a multiline text setting with expanded HTML behavior, as TextSettingEx is of a
+	/// text setting
+	/// </summary>
+	public class MultiLineTextSettingEx : MultiLineTextSetting
+	{
+		/// <summary>
+		/// Determines if the setting should show its translatable icons
+		/// </summary>
+		[System.ComponentModel.Bindable(true)]
+		[System.ComponentModel.Category("Appearance")]
+		[System.ComponentModel.DefaultValue(false)]
+		public bool ShowTranslationControls { get; set; }
+
+		protected override void CreateControls()
+		{
+			base.CreateControls();
+			if (ShowTranslationControls)
+				TextSettingEx.AddTranslationControls(colSetting, TextBox, Page, VirtualAppPath);
+		}
+	}
 }

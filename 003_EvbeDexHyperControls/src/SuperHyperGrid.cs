@@ -34,7 +34,7 @@ namespace EvbeDex.HyperControls
 
 	#region MenuClickedEventArgs
 
-	public class MenuClickedEventArgs : EventArgs
+	public partial class MenuClickedEventArgs : EventArgs
 	{
 		public readonly string ClientID;
 		public readonly string CmdArg;
@@ -54,7 +54,7 @@ namespace EvbeDex.HyperControls
 
 	#region GetGridDelegate
 
-	public delegate SuperHyperGrid GetGridDelegate(SuperHyperGrid HG, bool IsCallback, string sessionKey);
+	public delegate HyperGrid GetGridDelegate(HyperGrid HG, bool IsCallback, string sessionKey);
 	#endregion
 
 	#region GetUidsDelegate

@@ -25,7 +25,7 @@ namespace EvbeDex.HyperControls
 
 	#region Syntax TextBox
 
-	public class SyntaxTextBox : Setting
+	public class SyntaxTextBox : TextSetting
 	{
 		public string DefaultText { get; set; }
 		public bool ColorMatch { get; set; }

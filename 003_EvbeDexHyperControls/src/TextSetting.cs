@@ -213,6 +213,54 @@ namespace EvbeDex.HyperControls
         public AutoCompleteType AutoCompleteType { get { return TextBox.AutoCompleteType; } set { TextBox.AutoCompleteType = value; } }
 
         /// <summary>
+        /// The textbox's mode: single line, multiple lines or password
+        /// </summary>
+        [System.ComponentModel.Category("Behavior")]
+        public TextBoxMode TextMode { get { return TextBox.TextMode; } set { TextBox.TextMode = value; } }
+
+        /// <summary>
+        /// Marks the textbox with the "GrowBox" class, for the page's script to grow with its text
+        /// </summary>
+        [System.ComponentModel.Category("Appearance")]
+        [System.ComponentModel.DefaultValue(false)]
+        public bool GrowBox { get; set; }
+
+        /// <summary>
+        /// The number of table columns the setting cell spans
+        /// </summary>
+        [System.ComponentModel.Category("Appearance")]
+        public int ColumnSpan { get { return colSetting.ColumnSpan; } set { colSetting.ColumnSpan = value; } }
+
+        /// <summary>
+        /// Starts the textbox on a new line of the setting cell
+        /// </summary>
+        [System.ComponentModel.Category("Appearance")]
+        [System.ComponentModel.DefaultValue(false)]
+        public bool AddNewLine { get; set; }
+
+        /// <summary>
+        /// The writing direction of the textbox
+        /// </summary>
+        [System.ComponentModel.Category("Appearance")]
+        public ContentDirection Direction { get; set; }
+
+        /// <summary>
+        /// The textbox of the setting
+        /// </summary>
+        protected TextBox mTextBox
+        {
+            get { return TextBox; }
+        }
+
+        /// <summary>
+        /// Shows that the setting still has no value by colouring its textbox
+        /// </summary>
+        public virtual void HighlightNotSetControl()
+        {
+            mTextBox.BackColor = System.Drawing.Color.FromArgb(246, 251, 207);
+        }
+
+        /// <summary>
         /// Creates the Tag input
         /// </summary>
         protected override void CreateControls()
@@ -223,6 +271,12 @@ namespace EvbeDex.HyperControls
             this.TextBox.CssClass = "text";
             // Width is the row's own Width, copied onto the textbox.
             this.TextBox.Width = Width;
+            if (GrowBox)
+                this.TextBox.CssClass += " GrowBox";
+            if (Direction != ContentDirection.NotSet)
+                this.TextBox.Attributes["dir"] = Direction == ContentDirection.RightToLeft ? "rtl" : "ltr";
+            if (AddNewLine)
+                this.colSetting.Controls.Add(new LiteralControl("<br />"));
             this.colSetting.Controls.Add(this.TextBox);
 
             //Add this last so its ensured of the respective index no matter what other settings
@@ -444,6 +498,14 @@ namespace EvbeDex.HyperControls
         {
             base.CreateControls();
             if (ShowTranslationControls)
+                AddTranslationControls(this.colSetting, this.TextBox, this.Page, VirtualAppPath);
+        }
+
+        /// <summary>
+        /// Adds the translatable-token icons for the textbox to the setting cell
+        /// </summary>
+        internal static void AddTranslationControls(TableCell colSetting, TextBox TextBox, Page Page, string VirtualAppPath)
+        {
             {
                 LinkButton lb1 = new LinkButton();
                 lb1.Text = "<span class='icon icon-translate2'></span>";
@@ -457,8 +519,8 @@ namespace EvbeDex.HyperControls
                 lb.Attributes.Add("onclick", string.Format("ShowNewTranslationToken('{0}'); return false;", TextBox.ClientID));
                 lb.CssClass = "inline-icon";
 
-                this.colSetting.Controls.Add(lb1);
-                this.colSetting.Controls.Add(lb);
+                colSetting.Controls.Add(lb1);
+                colSetting.Controls.Add(lb);
 
                 string script = string.Format(@"function ShowTranslationTokens(element)
                 {{ SpawnHyperWindowWithElement('{0}UserControls/Popups/frmInsertTranslatableToken.aspx', 500, 350, null, $get(element)); }}
@@ -466,7 +528,7 @@ namespace EvbeDex.HyperControls
                 {{ SpawnHyperWindowWithElement('{0}UserControls/Popups/frmAddTranslatableString.aspx?mode=insert', 500, 350, null, $get(element)); }}", VirtualAppPath);
                 // Registered under a fixed key, so several instances on one page emit the
                 // functions only once.
-                this.Page.ClientScript.RegisterClientScriptBlock(this.GetType(), "translatabletokens", script, true);
+                Page.ClientScript.RegisterClientScriptBlock(typeof(TextSettingEx), "translatabletokens", script, true);
             }
         }
     }
