@@ -76,7 +76,7 @@ public static class ExtensionMethods
 		if (inner != null)
 			inner.GetStringBuilder().Clear();
 		else if (HttpContext.Current != null)
-			HttpContext.Current.Response.Clear();
+			HttpContext.Current.Response.ClearContent();
 	}
 
 	public static void Add(this ListItemCollection items, string text, string value)
