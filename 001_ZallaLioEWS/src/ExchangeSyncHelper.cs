@@ -49,7 +49,8 @@ namespace ZallaLio.EWS
         public static bool Unsubscribe(string mailboxPath, string emailAddress, string subscriptionID){
             try {
                 var cache = FetchFromCache(emailAddress);
-                cache.subscriptionList = cache.subscriptionList.Where(p => p.ID != subscriptionID).ToList();
+                lock (cache)
+                    cache.subscriptionList = cache.subscriptionList.Where(p => p.ID != subscriptionID).ToList();
                 return true;
             }
             catch{
@@ -63,7 +64,8 @@ namespace ZallaLio.EWS
         public static string SubscribeEvents(string mailboxPath, string emailAddress, string[] folderIDs, int eventFlags, int timeout){
             string id = EncodeTo64(Guid.NewGuid().ToString());
             EWSCacheData cache = FetchFromCache(emailAddress);
-            cache.subscriptionList.Add(new EWSSubscription(){ folderIDs = folderIDs, eventFlags = eventFlags, ID = id, timeout = timeout});
+            lock (cache)
+                cache.subscriptionList.Add(new EWSSubscription(){ folderIDs = folderIDs, eventFlags = eventFlags, ID = id, timeout = timeout});
             return id;
         }
         
@@ -148,7 +150,7 @@ namespace ZallaLio.EWS
                 try{
                     User user;
                     Mailman.Get().GetUser(emailAddress, out user);
-                    UpdateFolderPath(user.MailboxPath, emailAddress, oldName, newName.Replace('/', '\\'));
+                    UpdateFolderPath(user.MailboxPath, emailAddress, oldName, newName);
                     AddtoFolderModificationsList(emailAddress, newName.Replace('/', '\\'), EWSModificationType.Modify);
                 }
                 catch{
@@ -205,19 +207,24 @@ namespace ZallaLio.EWS
         public static List<EWSModification> GetModificationsSince(string emailAddress, DateTime timeSince){
             List<EWSModification> modifications = new List<EWSModification>();
             EWSCacheData cache = FetchFromCache(emailAddress);
-            if (cache.modifications.Count > 0){
-                EWSModification mod = cache.modifications.First();
-                if (mod.modDate <= timeSince) {
-                    // The bound is inclusive, so an entry stamped exactly at timeSince is returned
-                    // again on the next call with that same time.
-                    var result = cache.modifications.Where(m => m.modDate >= timeSince).ToList();
-                    result.ForEach(m => modifications.Add(m));
+            User user;
+            Mailman.Get().GetUser(emailAddress, out user);
+            // Memory is read under the lock its appends take.
+            lock (user.EWSModLocker){
+                if (cache.modifications.Count > 0){
+                    EWSModification mod = cache.modifications.First();
+                    if (mod.modDate <= timeSince) {
+                        // The bound is inclusive, so an entry stamped exactly at timeSince is returned
+                        // again on the next call with that same time.
+                        var result = cache.modifications.Where(m => m.modDate >= timeSince).ToList();
+                        result.ForEach(m => modifications.Add(m));
+                    }
+                    else
+                        modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, timeSince);
                 }
-                else
+                else 
                     modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, timeSince);
             }
-            else 
-                modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, timeSince);
                 
             return modifications;
         }
@@ -305,17 +312,22 @@ namespace ZallaLio.EWS
         }
 
         /// <summary>
-        /// An empty in-memory deletion list returns an empty result without reading the file.
-        /// Otherwise the file is scanned only when the oldest cached entry is not strictly before
-        /// timeSince.
+        /// Memory is enough when the oldest cached entry is strictly before timeSince. Otherwise, or
+        /// when memory is empty, as after a cache rebuild, the file is scanned.
         /// </summary>
         public static List<EWSContactTaskDeletion> GetTaskDeletionsSince(string emailAddress, DateTime timeSince){
             List<EWSContactTaskDeletion> deletions = new List<EWSContactTaskDeletion>();
             EWSCacheData cache = FetchFromCache(emailAddress);
-            if (cache.contactTaskDeletions.Count > 0){
-                if (cache.contactTaskDeletions.First().deletionTime < timeSince){
-                    var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "TASK").ToList();
-                    result.ForEach(m => deletions.Add(m));
+            User user;
+            Mailman.Get().GetUser(emailAddress, out user);
+            lock (user.EWSModLocker){
+                if (cache.contactTaskDeletions.Count > 0){
+                    if (cache.contactTaskDeletions.First().deletionTime < timeSince){
+                        var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "TASK").ToList();
+                        result.ForEach(m => deletions.Add(m));
+                    }
+                    else
+                        deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "TASK");
                 }
                 else
                     deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "TASK");
@@ -330,10 +342,16 @@ namespace ZallaLio.EWS
         public static List<EWSContactTaskDeletion> GetAppointmentDeletionsSince(string emailAddress, DateTime timeSince){
             List<EWSContactTaskDeletion> deletions = new List<EWSContactTaskDeletion>();
             EWSCacheData cache = FetchFromCache(emailAddress);
-            if (cache.contactTaskDeletions.Count > 0){
-                if (cache.contactTaskDeletions.First().deletionTime < timeSince){
-                    var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "APPOINTMENT").ToList();
-                    result.ForEach(m => deletions.Add(m));
+            User user;
+            Mailman.Get().GetUser(emailAddress, out user);
+            lock (user.EWSModLocker){
+                if (cache.contactTaskDeletions.Count > 0){
+                    if (cache.contactTaskDeletions.First().deletionTime < timeSince){
+                        var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "APPOINTMENT").ToList();
+                        result.ForEach(m => deletions.Add(m));
+                    }
+                    else
+                        deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "APPOINTMENT");
                 }
                 else
                     deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "APPOINTMENT");
@@ -348,10 +366,16 @@ namespace ZallaLio.EWS
         public static List<EWSContactTaskDeletion> GetContactDeletionsSince(string emailAddress, DateTime timeSince){
             List<EWSContactTaskDeletion> deletions = new List<EWSContactTaskDeletion>();
             EWSCacheData cache = FetchFromCache(emailAddress);
-            if (cache.contactTaskDeletions.Count > 0){
-                if (cache.contactTaskDeletions.First().deletionTime < timeSince) {
-                    var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "CONTACT").ToList();
-                    result.ForEach(m => deletions.Add(m));
+            User user;
+            Mailman.Get().GetUser(emailAddress, out user);
+            lock (user.EWSModLocker){
+                if (cache.contactTaskDeletions.Count > 0){
+                    if (cache.contactTaskDeletions.First().deletionTime < timeSince) {
+                        var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "CONTACT").ToList();
+                        result.ForEach(m => deletions.Add(m));
+                    }
+                    else
+                        deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "CONTACT");
                 }
                 else
                     deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "CONTACT");
@@ -400,16 +424,22 @@ namespace ZallaLio.EWS
         }
 
         /// <summary>
-        /// An empty in-memory list returns nothing without reading the file. The file is read only
-        /// when the oldest cached entry is at or after timeSince.
+        /// The file is read when the in-memory list is empty, as in a cold cache, or when the oldest
+        /// cached entry is at or after timeSince.
         /// </summary>
         public static List<EWSFolderModification> GetFolderModificationsSince(string emailAddress, DateTime timeSince){
             List<EWSFolderModification> folderMods = new List<EWSFolderModification>();
             EWSCacheData cache = FetchFromCache(emailAddress);
-            if (cache.folderModifications.Count > 0){
-                if (cache.folderModifications.First().modDate < timeSince) {
-                    var result = cache.folderModifications.Where(m => m.modDate >= timeSince).ToList();
-                    result.ForEach(m => folderMods.Add(m));
+            User user;
+            Mailman.Get().GetUser(emailAddress, out user);
+            lock (user.EWSModLocker){
+                if (cache.folderModifications.Count > 0){
+                    if (cache.folderModifications.First().modDate < timeSince) {
+                        var result = cache.folderModifications.Where(m => m.modDate >= timeSince).ToList();
+                        result.ForEach(m => folderMods.Add(m));
+                    }
+                    else
+                        folderMods = EWS.ExchangeSyncHelper.FromFolderModificationFile(emailAddress, timeSince);
                 }
                 else
                     folderMods = EWS.ExchangeSyncHelper.FromFolderModificationFile(emailAddress, timeSince);
@@ -602,12 +632,13 @@ namespace ZallaLio.EWS
         }
 
         /// <summary>
-        /// A newPath that already has an ID leaves the lookup unchanged. Slashes in oldPath become
+        /// A newPath that already has an ID leaves the lookup unchanged. Slashes in both paths become
         /// backslashes to match stored keys. A missing oldPath throws KeyNotFoundException before
         /// anything is changed.
         /// </summary>
         public static void UpdateFolderPath(string mailboxPath, string emailAddress, string oldPath, string newPath){
             EWSCacheData cache = FetchFromCache(emailAddress);
+            newPath = newPath.Replace("/", "\\");
             if (cache.folderIDLookup.ContainsKey(newPath.ToLowerInvariant()))
                 return;
             if (oldPath.Contains('/'))

@@ -48,6 +48,7 @@ namespace ZallaLio.WebDAV {
                     case "DELETE":
                         Command = new DeleteCommand(Context, Settings);
                         break;
+                    case "HEAD":
                     case "GET":
                         Command = new GetCommand(Context, Settings);
                         break;
@@ -75,7 +76,7 @@ namespace ZallaLio.WebDAV {
         /// </summary>
         /// <param name="context">The context.</param>
         private static void AddOptionsHeaders(HttpApplication context) {
-            context.Response.AppendHeader("Allow", "OPTIONS, PROPFIND, HEAD, GET, REPORT, PROPPATCH, PUT, DELETE, POST");
+            context.Response.AppendHeader("Allow", "OPTIONS, PROPFIND, HEAD, GET, REPORT, PROPPATCH, PUT, DELETE");
             // The DAV header tells clients which classes are offered, including address book and
             // calendar access, so they will try CardDAV and CalDAV on this path.
             context.Response.AppendHeader("DAV", "1, access-control, addressbook, calendar-access");

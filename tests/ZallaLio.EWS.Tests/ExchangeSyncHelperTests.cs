@@ -153,6 +153,16 @@ namespace ZallaLio.EWS.Tests
             var changes = ExchangeSyncHelper.GetFolderModificationsSince(email, start);
             Assert.Equal(new[] { EWSModificationType.Add, EWSModificationType.Modify, EWSModificationType.Delete }, changes.Select(c => c.modType).ToArray());
             Assert.All(changes, c => Assert.Equal(newID, c.folderID));
+
+            // A cold cache holds only the last eight minutes; older changes come from the file.
+            string restarted = store.NewUser("inbox");
+            using (var writer = new BinaryWriter(File.Create(MailStoreFixture.MailboxPath(restarted) + EWSPaths.FolderChangePath)))
+            {
+                writer.Write((int)EWSModificationType.Add);
+                writer.Write("earlier-id");
+                writer.Write(DateTime.UtcNow.AddHours(-1).ToBinary());
+            }
+            Assert.Equal(new[] { "earlier-id" }, ExchangeSyncHelper.GetFolderModificationsSince(restarted, DateTime.UtcNow.AddHours(-2)).Select(c => c.folderID));
         }
 
         [Fact]
@@ -170,6 +180,16 @@ namespace ZallaLio.EWS.Tests
             Assert.Equal(new[] { "c1", "c2" }, ExchangeSyncHelper.GetContactDeletionsSince(email, start).Select(d => d.GUID));
             Assert.Equal(new[] { "t1" }, ExchangeSyncHelper.GetTaskDeletionsSince(email, start).Select(d => d.GUID));
             Assert.Empty(ExchangeSyncHelper.GetTaskDeletionsSince(email, DateTime.UtcNow.AddMinutes(1)));
+
+            // A rebuilt cache starts with no deletions in memory; they come from the file.
+            string restarted = store.NewUser("inbox");
+            using (var writer = new BinaryWriter(File.Create(MailStoreFixture.MailboxPath(restarted) + EWSPaths.ContactsTaskDeletionPath)))
+            {
+                writer.Write("t0");
+                writer.Write(DateTime.UtcNow.AddHours(-1).ToBinary());
+                writer.Write("TASK");
+            }
+            Assert.Equal(new[] { "t0" }, ExchangeSyncHelper.GetTaskDeletionsSince(restarted, DateTime.UtcNow.AddHours(-2)).Select(d => d.GUID));
         }
 
         [Fact]

@@ -38,6 +38,7 @@ namespace ZallaLio.WebDAV.Tests
             Assert.Equal(200, (int)response.StatusCode);
             Assert.Contains("PROPFIND", response.Content.Headers.Allow);
             Assert.Contains("REPORT", response.Content.Headers.Allow);
+            Assert.DoesNotContain("POST", response.Content.Headers.Allow);
             Assert.Equal("1, access-control, addressbook, calendar-access", response.Headers.GetValues("DAV").Single());
         }
 
@@ -77,6 +78,10 @@ namespace ZallaLio.WebDAV.Tests
             Assert.Contains("calendar-color", SiteFixture.Text(patched));
             string listing = SiteFixture.Text(site.Send("PROPFIND", "WebDAV/", depth: "1", user: "carol@example.com", password: "carol"));
             Assert.Contains(">#ff0000</A:calendar-color>", listing);
+
+            string withDtd = "<!DOCTYPE D:propertyupdate [<!ENTITY green \"#00ff00\">]>" + string.Format(PropPatchColor, "&green;").Substring("<?xml version=\"1.0\"?>".Length);
+            Assert.Equal(400, (int)site.Send("PROPPATCH", "WebDAV/", withDtd, user: "carol@example.com", password: "carol").StatusCode);
+            Assert.Contains(">#ff0000</A:calendar-color>", SiteFixture.Text(site.Send("PROPFIND", "WebDAV/", depth: "1", user: "carol@example.com", password: "carol")));
         }
 
         [Fact]
@@ -104,6 +109,7 @@ namespace ZallaLio.WebDAV.Tests
             var got = site.Send("GET", item);
             Assert.Equal(200, (int)got.StatusCode);
             Assert.Equal(text, SiteFixture.Text(got));
+            Assert.Equal(200, (int)site.Send("HEAD", item).StatusCode);
             Assert.Equal(412, (int)site.Send("PUT", item, "changed", header: "If-None-Exists", headerValue: "T").StatusCode);
             Assert.Equal(412, (int)site.Send("PUT", item, "changed", header: "If-Exists", headerValue: "\"other\"").StatusCode);
             Assert.Equal(text, SiteFixture.Text(site.Send("GET", item)));

@@ -40,8 +40,9 @@ namespace ZallaLio.WebDAV.Commands {
             string xml = this.GetRequestContent();
             using (XmlTextReader reader = new XmlTextReader(new StringReader(xml))) {
                 // With the resolver set to null, no external entities are fetched from the
-                // client's XML.
+                // client's XML, and a DTD is refused.
                 reader.XmlResolver = null;
+                reader.DtdProcessing = DtdProcessing.Prohibit;
                 DelegatedXmlParser Parser = new DelegatedXmlParser(delegate(XmlTextReader xtr) {
                     switch (xtr.LocalName.ToLowerInvariant()) {
                         case "prop":

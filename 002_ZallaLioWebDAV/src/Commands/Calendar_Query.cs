@@ -38,8 +38,9 @@ namespace ZallaLio.WebDAV.Commands
             using (XmlTextReader xtr = new XmlTextReader(new StringReader(strRequest)))
             {
                 // A null resolver keeps the parser from fetching external entities named in the
-                // client XML.
+                // client XML, and a DTD is refused.
                 xtr.XmlResolver = null;
+                xtr.DtdProcessing = DtdProcessing.Prohibit;
                 var testParse = new DelegatedXmlParser(xtr2 =>
                 {
                     switch (xtr2.LocalName.ToLowerInvariant())

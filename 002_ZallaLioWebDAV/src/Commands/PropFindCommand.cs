@@ -47,6 +47,7 @@ namespace ZallaLio.WebDAV.Commands {
             } else {
                 using (XmlTextReader reader = new XmlTextReader(new StringReader(content))) {
                     reader.XmlResolver = null;
+                    reader.DtdProcessing = DtdProcessing.Prohibit;
                     bool requestTypeAlreadySet = false;
                     DelegatedXmlParser parser = new DelegatedXmlParser(delegate(XmlTextReader xtr) {
                         // Once a request type is set, any further element throws, so prop,

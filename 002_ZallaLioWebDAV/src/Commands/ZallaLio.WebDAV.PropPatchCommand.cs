@@ -52,6 +52,7 @@ namespace ZallaLio.WebDAV.Commands
             using (var xtr = new XmlTextReader(new StringReader(requestAsString)))
             {
                 xtr.XmlResolver = null;
+                xtr.DtdProcessing = DtdProcessing.Prohibit;
                 var Action = PropPatchAction.Update;
 
                 var parser = new DelegatedXmlParser(xtr2 =>
@@ -100,9 +101,9 @@ namespace ZallaLio.WebDAV.Commands
         /// Only updates are stored, each one as property name plus the value of each child element.
         /// For example, a calendar-color with a child value of "#ff0000" is stored under
         /// "calendar-color". A property with no children stores nothing. Removals are not applied.
-        /// Any failure leaves the stored data unchanged, and the response still reports success.
+        /// Any failure leaves the stored data unchanged and returns false.
         /// </summary>
-        private void SetProperties()
+        private bool SetProperties()
         {
             try
             {
@@ -123,16 +124,17 @@ namespace ZallaLio.WebDAV.Commands
                 }
 
                 RemoteMail.SaveUserCalProperties(bypass, authInfo.UserName, calData);
+                return true;
             }
             catch
             {
-                //don't fault if the system cannot find a bypass, it's nothing the client can change anyway.
+                return false;
             }
         }
 
         /// <summary>
-        /// Properties are saved before the response is built. The response always reports 200 for
-        /// every property.
+        /// Properties are saved before the response is built. The response reports 200 for every
+        /// property when they were saved, and 500 when saving failed.
         /// </summary>
         public override CommandResult Process()
         {
@@ -140,7 +142,7 @@ namespace ZallaLio.WebDAV.Commands
             var urlString = Context.RelativeFilePath();
 
             BuildResources();
-            SetProperties();
+            bool saved = SetProperties();
 
             using (Stream tempMemoryStream = new MemoryStream())
             {
@@ -151,7 +153,7 @@ namespace ZallaLio.WebDAV.Commands
                     xtw.WriteStartDocument();
                     xtw.WriteStartElement(Namespaces.GetPrefix("DAV:"), "multistatus", "DAV:");
 
-                    AddResourceItem(urlString, updateProperties, removeProperties, xtw);
+                    AddResourceItem(urlString, updateProperties, removeProperties, saved ? ResponseCodes._200 : ResponseCodes._500, xtw);
 
                     //</multistatus>
                     xtw.WriteEndElement();
@@ -168,15 +170,15 @@ namespace ZallaLio.WebDAV.Commands
         }
 
         /// <summary>
-        /// Updated and removed properties are listed together under a single 200 propstat.
+        /// Updated and removed properties are listed together under a single propstat with the given status.
         /// </summary>
-        private static void AddResourceItem(string resourcePath, WebDAVPropertyCollection updateProperties, WebDAVPropertyCollection removeProperties, XmlTextWriter writer)
+        private static void AddResourceItem(string resourcePath, WebDAVPropertyCollection updateProperties, WebDAVPropertyCollection removeProperties, string status, XmlTextWriter writer)
         {
             writer.WriteStartElement("response", "DAV:");
             writer.WriteElementString("href", "DAV:", resourcePath);
 
             writer.WriteStartElement("propstat", "DAV:");
-            writer.WriteElementString("status", "DAV:", ResponseCodes._200);
+            writer.WriteElementString("status", "DAV:", status);
             writer.WriteStartElement("prop", "DAV:");
 
             foreach (var property in updateProperties)

@@ -41,10 +41,10 @@ namespace ZallaLio.WebDAV.HelperClasses {
             try {
                 XmlDocument doc = new XmlDocument();
                 // With the resolver set to null, no external entities or DTDs are fetched while
-                // the XML is parsed for logging.
+                // the XML is parsed for logging, and a body with a DTD is logged as it came.
                 doc.XmlResolver = null;
                 using (StringReader sr = new StringReader(decodedContent)) {
-                    doc.Load(sr);
+                    doc.Load(XmlReader.Create(sr, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit }));
                 }
                 using (StringWriter sw = new StringWriter()) {
                     doc.Save(sw);

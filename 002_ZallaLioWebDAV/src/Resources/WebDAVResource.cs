@@ -82,10 +82,10 @@ namespace ZallaLio.WebDAV.Resources {
 
             foreach (WebDAVProperty Prop in FindProps) {
                 String PropName = Prop.Name;
-                // The lookup is by name only, so a property requested with the same name in
-                // another namespace is still reported as found.
+                // The lookup is by name; a property of that name in another namespace is not the
+                // one requested.
                 WebDAVProperty FoundProp = this.Properties[PropName];
-                if (FoundProp == null) {
+                if (FoundProp == null || FoundProp.Namespace != Prop.Namespace) {
                     notFound.Add(Prop.Clone());
                 } else {
                     // Clones are returned so that callers cannot change the resource's own

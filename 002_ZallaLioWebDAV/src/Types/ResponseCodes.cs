@@ -8,6 +8,7 @@ namespace ZallaLio.WebDAV.Types
         public const string _409 = "HTTP/1.1 409 Conflict";
         public const string _404 = "HTTP/1.1 404 Not Found";
         public const string _200 = "HTTP/1.1 200 OK";
+        public const string _500 = "HTTP/1.1 500 Internal Server Error";
 
         
     }
