@@ -298,7 +298,7 @@ namespace EvbeDex.HyperControls
             //Validation setup
             var settings = new ValidationSettings();
             // The label text is sent to the client validator so its messages can name the field.
-            settings.lt = this.GlobalString(this.LabelResourceID);
+            settings.lt = this.LabelResourceID.HasValue() ? this.GlobalString(this.LabelResourceID) : this.LabelText;
             // Read-only settings register no client validation modules at all.
             if (!this.ReadOnly)
             {
@@ -319,7 +319,7 @@ namespace EvbeDex.HyperControls
                 if (settings.vcID.HasValue() && settings.VMs.Count > 0)
                 {
                     foreach (string vm in settings.VMs)
-                        ClientScriptProxy.Current.RegisterStartupScript(this.Page, this.Page.GetType(), vm, "modules['" + vm + "_txt']='" + GlobalString("~~Validation_" + vm) + "';\r\n", true);
+                        ClientScriptProxy.Current.RegisterStartupScript(this.Page, this.Page.GetType(), vm, "modules['" + vm + "_txt']='" + EvbeDex.Common.XSS.XSSHelper.SanitizeForScript(GlobalString("~~Validation_" + vm)) + "';\r\n", true);
 
                     var settingJson = ser.Serialize(settings);
                ClientScriptProxy.Current.RegisterStartupScript(this.Page, this.Page.GetType(), ClientID + "_startup", "$(function() {$vc(" + settingJson + "," + isFocused.ToString().ToLower() + ");});\r\n", true);

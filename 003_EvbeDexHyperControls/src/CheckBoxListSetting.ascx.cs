@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Linq;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -8,7 +9,7 @@ namespace EvbeDex.HyperControls
     /// <summary>
     /// A labelled list of check boxes. In read-only mode it shows a label instead.
     /// </summary>
-    [ToolboxData("<{0}:TextSetting runat=\"server\" />")]
+    [ToolboxData("<{0}:CheckBoxListSetting runat=\"server\" />")]
     public class CheckBoxListSetting : BaseSetting
     {
         public CheckBoxList CheckBoxList = new CheckBoxList();
@@ -84,6 +85,8 @@ namespace EvbeDex.HyperControls
             // cycle still take effect.
             CheckBoxList.Visible = !ReadOnly;
             LabelForReadOnlyMode.Visible = ReadOnly;
+            if (ReadOnly)
+                LabelForReadOnlyMode.Text = string.Join(", ", CheckBoxList.Items.Cast<ListItem>().Where(item => item.Selected).Select(item => item.Text));
             base.Render(output);
         }
 

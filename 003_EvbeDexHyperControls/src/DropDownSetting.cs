@@ -8,9 +8,9 @@ using System.ComponentModel;
 namespace EvbeDex.HyperControls
 {
     /// <summary>
-    /// The toolbox markup names TextSetting and not this class.
+    /// A labelled drop-down list. In read-only mode it shows a label instead.
     /// </summary>
-    [ToolboxData("<{0}:TextSetting runat=\"server\" />")]
+    [ToolboxData("<{0}:DropDownSetting runat=\"server\" />")]
 	public class DropDownSetting : BaseSetting
 	{
         /// <summary>

@@ -20,8 +20,7 @@ namespace EvbeDex.HyperControls
         }
 
         /// <summary>
-        /// The DefaultValue attributes all say true, but the constructor sets SimplifyAndRootPath
-        /// to false.
+        /// The DefaultValue attributes match the constructor's defaults.
         /// </summary>
         [Bindable(true),Category("Appearance"),DefaultValue(true)]
         public bool RequiresNoUNC { get; set; }
@@ -32,7 +31,7 @@ namespace EvbeDex.HyperControls
         [Bindable(true),Category("Appearance"),DefaultValue(true)]
         public bool RequiresNoUnRooted { get; set; }
 
-        [Bindable(true),Category("Appearance"),DefaultValue(true)]
+        [Bindable(true),Category("Appearance"),DefaultValue(false)]
         public bool SimplifyAndRootPath { get; set; }
 
         [Bindable(true),Category("Appearance"),DefaultValue(true)]
@@ -112,9 +111,9 @@ namespace EvbeDex.HyperControls
                 return false;
             }
 
-            // Because && binds tighter than ||, a leading backslash or an embedded double
-            // backslash fails whatever RequiresNoUnRooted is set to.
-            if (RequiresNoUnRooted && !Path.IsPathRooted(this.TextBox.Text) || (this.TextBox.Text.StartsWith(@"\") || this.TextBox.Text.Contains(@"\\")))
+            // With RequiresNoUnRooted, an unrooted path, a leading backslash or an embedded double
+            // backslash fails.
+            if (RequiresNoUnRooted && (!Path.IsPathRooted(this.TextBox.Text) || this.TextBox.Text.StartsWith(@"\") || this.TextBox.Text.Contains(@"\\")))
             {
                 return false;
             }

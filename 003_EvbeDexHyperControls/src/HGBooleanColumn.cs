@@ -49,7 +49,7 @@ namespace EvbeDex.HyperControls
                 else
                     return String.Format(this.DataFormatString, "<input type='checkbox' disabled='true' />");
             }
-            else if (o == null)
+            else if (o == null || o is DBNull || "".Equals(o))
             {
                 return String.Format(this.DataFormatString, "<input type='checkbox' disabled='true' />");
             }

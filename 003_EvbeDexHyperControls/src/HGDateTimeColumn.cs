@@ -77,9 +77,9 @@ namespace EvbeDex.HyperControls
 
             if (UseMessageDateTimeFormatting)
             {
-                // Requires TimeZone to be set and the value to be non-null. The value is converted
-                // to UTC before the zone conversion.
-                return DateStr(TimeZone.ConvertFromUtc(date.Value.ToUniversalTime()));
+                // Requires TimeZone to be set and the value to be non-null. A value of unspecified
+                // kind, as read from a database, is taken as UTC; only a local one is converted.
+                return DateStr(TimeZone.ConvertFromUtc(date.Value.Kind == DateTimeKind.Local ? date.Value.ToUniversalTime() : date.Value));
             }
 
             if (date.HasValue && date.Value != DateTime.MinValue && date.Value != DateTime.MaxValue)

@@ -82,10 +82,9 @@ namespace EvbeDex.HyperControls
             bool bHalf = rating % 1 != 0;
             int numEmpty = (int)this.maxRating - numFull - (bHalf?1:0);
             StringBuilder sb = new StringBuilder();
-            // Ratings above the maximum are clamped to all full stars with no half or empty ones;
-            // a rating of exactly the maximum plus a half leaves numEmpty at -1, which the loop
-            // below simply skips.
-            if (numFull > this.maxRating)
+            // Ratings above the maximum, a half step above included, are clamped to all full
+            // stars with no half or empty ones.
+            if (rating > this.maxRating)
             {
                 numFull = (int)Math.Floor(this.maxRating);
                 bHalf = false;

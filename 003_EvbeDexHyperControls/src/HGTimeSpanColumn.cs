@@ -16,7 +16,7 @@ namespace EvbeDex.HyperControls
             Seconds
         }
         /// <summary>
-        /// The constructor also sets this to true, but RenderedString never reads it.
+        /// A zero time span shows the dash.
         /// </summary>
         public bool DashOnZero = true;
         public Resolutions Resolution = Resolutions.Seconds;
@@ -56,6 +56,10 @@ namespace EvbeDex.HyperControls
 
             // A value that is not null and not a TimeSpan throws here when the cast fails.
             TimeSpan ts = (TimeSpan)value;
+            if (DashOnZero && ts == TimeSpan.Zero)
+            {
+                return DashString;
+            }
 
             switch (Resolution)
             {

@@ -86,12 +86,13 @@ namespace EvbeDex.HyperControls
 
 				if (NavigateTarget.HasValue())
 				{
-					TargetAtt = $" target=\"{NavigateTarget}\"";
+					TargetAtt = $" target=\"{XSSHelper.SanitizeForAttribute(NavigateTarget)}\"";
 					SelfTargetStr = "parent.location.href";
 				}
 
 				string sanitizedAttributeNavigateUrl = XSSHelper.SanitizeForAttribute(NavigateURL);
-				string sanitizedScriptNavigateUrl = XSSHelper.SanitizeForScript(NavigateURL);
+				// The script strings stand inside the onclick attribute, so they are encoded for both.
+				string sanitizedScriptNavigateUrl = XSSHelper.SanitizeForAttribute(XSSHelper.SanitizeForScript(NavigateURL));
 
 				string format = "<a id=\"{0}\" class=\"{1}\" href=\"{2}\"{3} onclick=\"window.open('{6}','{4}',''); return false;\" tabindex='{7}'>";
 
@@ -100,7 +101,7 @@ namespace EvbeDex.HyperControls
 				else if (NavigateTarget == "_popup600")
 					format = "<a id=\"{0}\" class=\"{1}\" href=\"{2}\"{3} onclick=\"window.open('{6}','{4}','width=600,height=400'); return false;\" tabindex='{7}'>";
 
-				return string.Format(format, ClientID, CssClass, sanitizedAttributeNavigateUrl, TargetAtt, XSSHelper.SanitizeForScript(NavigateTarget), SelfTargetStr, sanitizedScriptNavigateUrl, tabindex);
+				return string.Format(format, ClientID, CssClass, sanitizedAttributeNavigateUrl, TargetAtt, XSSHelper.SanitizeForAttribute(XSSHelper.SanitizeForScript(NavigateTarget)), SelfTargetStr, sanitizedScriptNavigateUrl, tabindex);
 			}
 			else if (!string.IsNullOrEmpty(ClientSideScriptOnClick))
 			{

@@ -275,7 +275,7 @@ namespace EvbeDex.HyperControls
 			string targetClientIdMoveUp = moveUp.ID;
 			if (!string.IsNullOrEmpty(TargetClientID)) { targetClientIdMoveUp = TargetClientID; }
 			moveUp.Attributes["style"] = "cursor: pointer;";
-			moveUp.Attributes["onClick"] = "__doPostBack('" + targetClientIdMoveUp + "', '" + HGGrid.ClientID + "_moveup," + dataval + "');";
+			moveUp.Attributes["onClick"] = "__doPostBack('" + targetClientIdMoveUp + "', '" + HGGrid.ClientID + "_moveup," + XSSHelper.SanitizeForScript(dataval) + "');";
 
 			Image moveDown = new Image();
 			moveDown.ID = "movedown_" + rowNum;
@@ -286,7 +286,7 @@ namespace EvbeDex.HyperControls
 			string targetClientIdMoveDown = moveDown.ID;
 			if (!string.IsNullOrEmpty(TargetClientID)) { targetClientIdMoveDown = TargetClientID; }
 			moveDown.Attributes["style"] = "cursor: pointer;";
-			moveDown.Attributes["onClick"] = "__doPostBack('" + targetClientIdMoveDown + "', '" + HGGrid.ClientID + "_movedown," + dataval + "');";
+			moveDown.Attributes["onClick"] = "__doPostBack('" + targetClientIdMoveDown + "', '" + HGGrid.ClientID + "_movedown," + XSSHelper.SanitizeForScript(dataval) + "');";
 
 			StringBuilder sb = new StringBuilder();
 			HtmlTextWriter sw = new HtmlTextWriter(new StringWriter(sb, System.Globalization.CultureInfo.InvariantCulture));

@@ -149,7 +149,7 @@ namespace EvbeDex.HyperControls
             string listLocation = string.Format("<li class='hmItem{1}{2}{3}' {5} id='{0}' style='z-index: {4}'>", ClientID, classes, Checkable ? " hmCheckable" : "", Checkable && Checked ? " hmChecked" : "", zIndex, ClientValue.HasValue() ? "clientvalue='" + XSSHelper.SanitizeForAttribute(ClientValue) + "'" : "");
             // An item with children gets an arrow span, or a drop arrow in DropDownMode. The
             // hmChecked class is added only when the item is both checkable and checked.
-            string style = string.Format("<a class='hmA{4}' href='{1}'>{2}{0}{3}</a>", XSSHelper.SanitizeForHtml(text), NavigateUrl.HasValue() ? NavigateUrl : "#", Checkable ? string.Format("<div class='hmCheckbox'><input name='{0}_CB' group='{2}' type='checkbox'{1}></div>", ClientID, Checked ? "checked='checked'" : "", Checkgroup) : "", items.Count > 0 ? DropDownMode ? "&nbsp;<span class='hmDropArrow' >" : "<span class='hmArrow' style='border: 0px;'></span>" : "", items.Count > 0 ? " hmHasChildren" : "");
+            string style = string.Format("<a class='hmA{4}' href='{1}'>{2}{0}{3}</a>", XSSHelper.SanitizeForHtml(text), NavigateUrl.HasValue() ? NavigateUrl : "#", Checkable ? string.Format("<div class='hmCheckbox'><input name='{0}_CB' group='{2}' type='checkbox'{1}></div>", ClientID, Checked ? "checked='checked'" : "", Checkgroup) : "", items.Count > 0 ? DropDownMode ? "&nbsp;<span class='hmDropArrow' ></span>" : "<span class='hmArrow' style='border: 0px;'></span>" : "", items.Count > 0 ? " hmHasChildren" : "");
 
             // A parent writes its submenu container before the anchor, so the nested list sits
             // inside the li ahead of the link.
@@ -192,7 +192,7 @@ namespace EvbeDex.HyperControls
         /// <returns>value</returns>
         public HyperMenuItem Clone(bool shallow)
         {
-            // The clone keeps the checked state but does not copy DropDownMode or ClientValue.
+            // The clone keeps the checked state, DropDownMode and ClientValue.
             HyperMenuItem cloneItem = new HyperMenuItem()
             {
                 Text = this.Text,
@@ -204,7 +204,9 @@ namespace EvbeDex.HyperControls
                 Checkable = this.Checkable,
                 Checked = this.Checked,
                 Checkgroup = this.Checkgroup,
-                ShowInContextMenu = this.ShowInContextMenu
+                ShowInContextMenu = this.ShowInContextMenu,
+                DropDownMode = this.DropDownMode,
+                ClientValue = this.ClientValue
             };
 
             if (!shallow)

@@ -116,7 +116,13 @@ namespace EvbeDex.HyperControls
         public HyperMenuItem this[int index]
         {
             get { return (HyperMenuItem)List[index]; }
-            set { List[index] = value; }
+            set
+            {
+                // The replaced item leaves the parent's controls and the new one joins them.
+                Parent.Controls.Remove((HyperMenuItem)List[index]);
+                AddToParentControls(value);
+                List[index] = value;
+            }
         }
 
         #endregion

@@ -30,7 +30,7 @@ namespace EvbeDex.HyperControls
             else
                 writer.WriteLine("<div id='{0}' class='{1}' style='display:none'>", this.ClientID, this.CssClass);
             writer.Indent++;
-            base.Render(writer);
+            RenderContents(writer);
             writer.Indent--;
             writer.WriteLine("</div>");
 

@@ -637,20 +637,22 @@ namespace EvbeDex.HyperControls
                 StandardPagerRender(output);
             }
 
-            // End the Wrapper Span
-            indent--;
-            // These closing tags match the two spans that StandardPagerRender opens. In portal
-            // mode no spans are opened, yet these closing tags are written after the div all the
-            // same.
-            NewLine(output);
-            Indent(output);
-            output.Write("</span>");
-            indent--;
+            // These closing tags match the two spans that StandardPagerRender opens; portal mode
+            // opens none.
+            if (PortalRenderMode == false)
+            {
+                // End the Wrapper Span
+                indent--;
+                NewLine(output);
+                Indent(output);
+                output.Write("</span>");
+                indent--;
 
-            // End the Div
-            NewLine(output);
-            Indent(output);
-            output.Write("</span>");
+                // End the Div
+                NewLine(output);
+                Indent(output);
+                output.Write("</span>");
+            }
 
             NewLine(output);
             output.Indent = iTmp;
@@ -674,7 +676,7 @@ namespace EvbeDex.HyperControls
                 // First page
                 WritePortalLink(output, TextFirst, 0, false, CurrentPageIndex == 0);
                 // Previous page
-                WritePortalLink(output, TextPreviousPage, 0, false, CurrentPageIndex == 0);
+                WritePortalLink(output, TextPreviousPage, PageIndexPrevPage, false, CurrentPageIndex == 0);
 
                 output.Write("<ul>");
 

@@ -216,7 +216,13 @@ namespace EvbeDex.HyperControls
 		public HyperTreeViewNode this[int index]
 		{
 			get{return (HyperTreeViewNode)this.List[index];}
-			set{List[index] = value;}
+			set
+			{
+				// The replaced node leaves the control tree and the new one joins it.
+				Parent.Controls.Remove((HyperTreeViewNode)List[index]);
+				AddToParentControls(value);
+				List[index] = value;
+			}
 		}
 		
 		/// <summary>

@@ -113,14 +113,14 @@ namespace EvbeDex.HyperControls
             get
             {
                 double val;
-                // Parsed with the current culture, while Validate parses with Locale. A value can
-                // pass validation but read as null here.
-                if (double.TryParse(Text, out val))
+                // Read and written with Locale, as Validate parses it.
+                if (double.TryParse(Text, NumberStyles.Any, CultureInfo.GetCultureInfo(Locale), out val))
                     return val;
                 else
                     return null;
             }
-            set { Text = value.ToString(); }
+            // Setting null stores an empty string.
+            set { Text = Convert.ToString(value, CultureInfo.GetCultureInfo(Locale)); }
         }
 
         protected override void RegisterClientModules(ValidationSettings settings)

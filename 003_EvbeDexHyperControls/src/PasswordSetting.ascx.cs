@@ -27,10 +27,13 @@ namespace EvbeDex.HyperControls
 
         protected override void OnPreRender(EventArgs e)
         {
-            // Password boxes do not keep their value across postback, so the text is written back
-            // in client script after render.
-            string script = string.Format("$('#{0}').val('{1}');\r\n", TextBox.ClientID, XSSHelper.SanitizeForScript(TextBox.Text));
-            ScriptManager.RegisterStartupScript(this, GetType(), "setPword" + TextBox.ClientID, script, true);
+            // Password boxes render no value, so a value the page set for its first render is
+            // written in client script; what the user typed is never echoed after a postback.
+            if (!Page.IsPostBack)
+            {
+                string script = string.Format("$('#{0}').val('{1}');\r\n", TextBox.ClientID, XSSHelper.SanitizeForScript(TextBox.Text));
+                ScriptManager.RegisterStartupScript(this, GetType(), "setPword" + TextBox.ClientID, script, true);
+            }
             if (this.AutoComplete == false)
             {
                 TextBox.Attributes["autocomplete"] = "off";
@@ -78,7 +81,7 @@ namespace EvbeDex.HyperControls
                 {
                     if (setting.Text != Text)
                     {
-                        // A mismatch returns false with an empty reason.
+                        reason = string.Format(GlobalString("@Validation_MustMatch"), GlobalString(LabelResourceID), GlobalString(setting.LabelResourceID));
                         return false;
                     }
                 }

@@ -90,6 +90,8 @@ namespace EvbeDex.HyperControls
 			base.CreateControls();
 
 			DropDownList.ID = this.ID + "_SettingDropDown";
+			if (SeperatorResourceID.HasValue())
+				colSetting.Controls.Add(new LiteralControl(" " + GlobalString(SeperatorResourceID) + " "));
 			colSetting.Controls.Add(DropDownList);
 		}
 

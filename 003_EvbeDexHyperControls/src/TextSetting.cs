@@ -269,8 +269,9 @@ namespace EvbeDex.HyperControls
 
             this.TextBox.ID = this.ID + "_SettingText";
             this.TextBox.CssClass = "text";
-            // Width is the row's own Width, copied onto the textbox.
-            this.TextBox.Width = Width;
+            // The row's own Width is copied onto the textbox unless TextBoxWidth was set.
+            if (this.TextBox.Width.IsEmpty)
+                this.TextBox.Width = Width;
             if (GrowBox)
                 this.TextBox.CssClass += " GrowBox";
             if (Direction != ContentDirection.NotSet)
@@ -341,7 +342,7 @@ namespace EvbeDex.HyperControls
             //Check for spaces
             if (this.RequiresNoSpaces && this.TextBox.Text.IndexOf(' ') != -1)
             {
-                reason = String.Format(this.GlobalString("@Validation_InvalidCharsPlusBackslash"), this.GlobalString(this.LabelResourceID));
+                reason = String.Format(this.GlobalString("@Validation_NoSpaces"), this.GlobalString(this.LabelResourceID));
                 return false;
             }
 
@@ -359,8 +360,8 @@ namespace EvbeDex.HyperControls
                 return false;
             }
 
-            //Check for value being an Email
-            if (this.RequiresValue && this.RequiresEmail && !EmailParser.IsValidEmail(TextBox.Text))
+            //Check for value being an Email, when one is required or given
+            if ((this.RequiresValue || !TextBox.Text.IsNullOrEmpty()) && this.RequiresEmail && !EmailParser.IsValidEmail(TextBox.Text))
             {
                 reason = String.Format(this.GlobalString("@Validation_Email"), this.GlobalString(this.LabelResourceID));
                 return false;
@@ -585,11 +586,12 @@ namespace EvbeDex.HyperControls
         protected override void CreateControls()
         {
             base.CreateControls();
-            // Rebuilds the cell from scratch. This drops the read-only label and the right-label
-            // literal that the base class added, and lays out as: first box, " - ", second box,
+            // Rebuilds the cell from scratch. This drops the right-label literal that the base
+            // class added, and lays out as: first box or its read-only label, " - ", second box,
             // then optional labels.
             colSetting.Controls.Clear();
             colSetting.Controls.Add(TextBox);
+            colSetting.Controls.Add(LabelForReadOnlyMode);
             colSetting.Controls.Add(new LiteralControl(" - "));
             TextBox2.ID = this.ID + "_SettingText2";
             TextBox2.CssClass = "text";
@@ -602,6 +604,15 @@ namespace EvbeDex.HyperControls
             {
                 colSetting.Controls.Add(new LiteralControl(" " + this.GlobalString(this.RightLabelResourceID2)));
             }
+        }
+
+        /// <summary>
+        /// In read-only mode the second box shows its value but takes no input.
+        /// </summary>
+        protected override void Render(HtmlTextWriter output)
+        {
+            TextBox2.ReadOnly = ReadOnly;
+            base.Render(output);
         }
 
         /// <summary>

@@ -63,27 +63,28 @@ namespace EvbeDex.HyperControls
             set
             {
                 EnsureChildControls();
-                // The check runs from the smallest unit up, so the value is shown in the finest
-                // unit that has a non-zero part. For example, 1 hour 30 seconds gives "seconds"
-                // and 3630.
-                if (value.Seconds != 0)
+                // The value is shown in the finest unit that has a non-zero part. For example,
+                // 1 hour 30 seconds gives "seconds" and 3630. A unit the list does not offer
+                // gives way as UnitFor describes.
+                string unit = value == TimeSpan.Zero ? null : UnitFor(value);
+                if (unit == "seconds")
                 {
                     DropDownList.SelectedValue = "seconds";
                     // The Total* value is a double, so a value with a fraction of a second will
                     // not parse back through Int32.TryParse.
                     TextBox.Text = value.TotalSeconds.ToString();
                 }
-                else if (value.Minutes != 0)
+                else if (unit == "minutes")
                 {
                     DropDownList.SelectedValue = "minutes";
                     TextBox.Text = value.TotalMinutes.ToString();
                 }
-                else if (value.Hours != 0)
+                else if (unit == "hours")
                 {
                     DropDownList.SelectedValue = "hours";
                     TextBox.Text = value.TotalHours.ToString();
                 }
-                else if (value.Days != 0)
+                else if (unit == "days")
                 {
                     DropDownList.SelectedValue = "days";
                     TextBox.Text = value.TotalDays.ToString();
@@ -97,6 +98,25 @@ namespace EvbeDex.HyperControls
                 }
             }
         }
+
+        /// <summary>
+        /// The largest listed unit that holds the value as a whole number, which is the unit of
+        /// its finest non-zero part when the list offers it; with none, the smallest listed unit,
+        /// in which the value is a fraction. For example, 90 minutes with only hours and days
+        /// listed gives "hours".
+        /// </summary>
+        private string UnitFor(TimeSpan value)
+        {
+            string unit = null;
+            foreach (ListItem item in DropDownList.Items)
+            {
+                double amount = item.Value == "seconds" ? value.TotalSeconds : item.Value == "minutes" ? value.TotalMinutes : item.Value == "hours" ? value.TotalHours : value.TotalDays;
+                if (unit == null || amount == Math.Floor(amount))
+                    unit = item.Value;
+            }
+            return unit;
+        }
+
         [DefaultValue("")]
         [Category("Appearance")]
         [Bindable(true)]
@@ -112,11 +132,10 @@ namespace EvbeDex.HyperControls
         {
             get
             {
-                // With no stored value this returns SecondsThruMinutes, which differs from the
-                // DefaultValue attribute.
+                // With no stored value this returns the DefaultValue attribute's SecondsThruHours.
                 if (ViewState["tf"] == null)
                 {
-                    return TimeFrameTypes.SecondsThruMinutes;
+                    return TimeFrameTypes.SecondsThruHours;
                 }
                 else
                 {

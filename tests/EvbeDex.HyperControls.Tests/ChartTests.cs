@@ -66,6 +66,7 @@ namespace EvbeDex.HyperControls.Tests
                 Assert.Equal(3, columns.Points.Select(p => p.BorderColor).Distinct().Count());
                 Assert.True(chart.Area.AxisY.IsStartedFromZero);
                 Assert.Equal(1, chart.Area.AxisY.Interval);
+                Assert.Equal(2, chart.AddSeriesWithMaxRows(SeriesChartType.Column, "First two", "MB", 2, Months, m => m, m => 1).Points.Count);
             }
 
             using (var chart = new ChartUnderTest { UniqueColorsPerPoint = false, YAxisStartsFromZero = false })

@@ -1,4 +1,6 @@
 using System;
+using System.Globalization;
+using System.Threading;
 using Xunit;
 
 namespace EvbeDex.HyperControls.Tests
@@ -35,6 +37,24 @@ namespace EvbeDex.HyperControls.Tests
             Assert.Equal("<a href=\"edit.aspx?id=7&k=a\" target=\"_blank\" class=\"lnk\">7</a>", column.RenderedString(new Item { Id = 7, Kind = "a" }, "g", 0));
             Assert.Equal("<a href=\"#\" target=\"_self\" class=\"lnk\">7</a>", new HGLinkColumn("Id", "Link", "Id", "#") { NavigateTarget = "_blank", LinkClass = "lnk" }.RenderedString(new Item { Id = 7 }, "g", 0));
             Assert.Equal("7", new HGLinkColumn("Id", "Link", "Kind", "{0}").RenderedString(new Item { Id = 7, Kind = "" }, "g", 0));
+        }
+
+        [Fact]
+        public void NumberSettingReadsAndWritesDoublesInItsLocale()
+        {
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            try
+            {
+                Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+                var setting = new NumberSetting { NumberMode = NumberSetting.NumberModes.Double, Text = "1.5" };
+                Assert.Equal(1.5, setting.DoubleValue);
+                setting.DoubleValue = 2.25;
+                Assert.Equal("2.25", setting.Text);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

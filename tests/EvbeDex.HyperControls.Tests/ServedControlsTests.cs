@@ -55,6 +55,15 @@ namespace EvbeDex.HyperControls.Tests
             Assert.Contains("Port must be at least 1.", Save("abc", "a@example.com", "0"));
             Assert.Contains("Port must be a number.", Save("abc", "a@example.com", "eighty"));
             Assert.Contains(">saved<", Save("abc", "a@example.com", "80"));
+
+            string settings = SiteFixture.Text(site.Send("GET", "Settings.aspx", user: null));
+            Assert.Contains("<span id=\"Choices_ReadOnlyLabel\">Red, Blue</span>", settings);
+            Assert.Contains("result: path:True</p>", settings);
+            Assert.Contains("modules['vmFileRoot_txt']='must not be a drive root such as C:\\\\.';", settings);
+            Assert.Contains("<input type=\"text\" value=\"1.5\" size=\"4\" name=\"Span_SettingText\"", settings);
+            Assert.Contains("<option selected=\"selected\" value=\"hours\">Hours</option>", settings);
+            Assert.Contains("<option value=\"hours\">Hours</option>", Regex.Match(settings, "id=\"Default_Setting\".*?</select>", RegexOptions.Singleline).Value);
+            Assert.Contains("<span id=\"Range_ReadOnlyLabel\">10.0.0.1</span> - <input type=\"text\" value=\"10.0.0.9\" size=\"15\" readonly=\"ReadOnly\"", settings);
         }
 
         [Fact]
@@ -68,6 +77,7 @@ namespace EvbeDex.HyperControls.Tests
                 { "__EVENTTARGET", "Check" }, { "Name_txt", name }, { "Password_txt", password }, { "Confirm_txt", confirm }, { "Choice_ddl", choice } }));
             Assert.Contains("name:False password:False choice:False", check(" ", "secret", "other", ""));
             Assert.Contains("name:True password:True choice:True", check("Ann", "secret", "secret", "1"));
+            Assert.DoesNotContain("val('typed')", site.PostBack("Validated.aspx", new Dictionary<string, string> { { "__EVENTTARGET", "Check" }, { "Password_txt", "typed" } }));
         }
 
         [Fact]
@@ -77,6 +87,7 @@ namespace EvbeDex.HyperControls.Tests
             Assert.Contains("<li class='htsItem  htsFirst htsSelected' id='Tabs_SettingsTab'>", page);
             Assert.Contains("<div id='SettingsView' class='' >", page);
             Assert.Contains("<div id='AboutView' class='' style='display:none'>", page);
+            Assert.DoesNotContain("<span id=\"SettingsView\"", page);
 
             string posted = site.PostBack("Controls.aspx", new Dictionary<string, string> { { "Tabs$SelectedTab", "Tabs_AboutTab" }, { "VisiblePage", "AboutView" } });
             Assert.Contains("<li class='htsItem  htsLast htsSelected' id='Tabs_AboutTab'>", posted);
@@ -130,6 +141,8 @@ namespace EvbeDex.HyperControls.Tests
             Assert.Contains(">1,234</td><td class='' style='text-align:center;white-space:nowrap;'>2026-03-04</td><td class=''><a href=\"item.aspx?id=2&c=1234\">2</a></td>", page);
             Assert.Contains("<tr class='alt'>", page);
             Assert.Contains("<span class=\"hpPage\"><a href=\"javascript:__doPostBack('Pager','p=1')\">2</a></span>", page);
+            Assert.Contains("Grid_moveup,O\\u0027Brien0", page);
+            Assert.Contains("<a href=\"javascript:__doPostBack('Portal','p=2')\">&lt;</a><ul>", page);
 
             string posted = site.PostBack("Grid.aspx", new Dictionary<string, string> { { "Grid_CB64_Mg--", "on" } });
             Assert.Contains("checked: 2</p>", posted);
@@ -148,6 +161,7 @@ namespace EvbeDex.HyperControls.Tests
             string page = SiteFixture.Text(site.Send("GET", "Parts.aspx", user: null));
             Assert.Contains("<a id=\"Go\" class=\"inline-button\" target=\"_self\" href=\"#\" tabindex='0' onclick=\" __doPostBack('Go',''); return false;\">Go</a>", page);
             Assert.Contains("<span class='icon icon-mail-open'></span>", page);
+            Assert.Contains("target=\"Report &quot;May&quot;\" onclick=\"window.open('report.aspx?month=5','Report \\&quot;May\\&quot;','');", page);
             Assert.Matches("<input type=\"hidden\" id=\"Key\" name=\"Key\" value=\"[0-9a-f]{32}\" />", page);
             Assert.Contains("$('#To').hyperComplete({\"WebService\":\"SMWeb.Services.svcHyperComplete.GetData\",\"WebServiceKey\":\"EmailAddresses\"}, undefined);", page);
             Assert.Contains("<td id=\"Login_Setting\" class=\"Setting\" colspan=\"2\"><textarea cols=\"20\" rows=\"2\" name=\"Login_SettingText\" id=\"Login_SettingText\" class=\"text GrowBox\">", page);

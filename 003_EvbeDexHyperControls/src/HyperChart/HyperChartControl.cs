@@ -89,7 +89,7 @@ namespace EvbeDex.HyperControls.HyperChart
             HistogramChartHelper helper = new HistogramChartHelper();
             helper.ShowPercentOnSecondaryYAxis = true;
             helper.SegmentIntervalNumber = sections;
-            helper.CreateHistogram<T>(chartControl, "Histogram", SeriesColors[0], dataset, dataFunc);
+            helper.CreateHistogram<T>(chartControl, seriesName, SeriesColors[0], dataset, dataFunc);
 
             // Histogram mode changes how FinalCleanup styles the axes.
             IsHistogramMode = true;
@@ -191,7 +191,7 @@ namespace EvbeDex.HyperControls.HyperChart
             ssd.ChartType = type;
             ssd.SeriesName = seriesName;
             ssd.SeriesUnits = seriesUnits;
-            ssd.DataSet = dataset;
+            ssd.DataSet = dataset.Take(maxRows);
             ssd.LabelFunc = labelFunc;
             ssd.MaxRows = maxRows;
             if (dataFunc != null)
@@ -578,8 +578,8 @@ namespace EvbeDex.HyperControls.HyperChart
                     chartArea.AxisY2.Interval = 1;
                 // A legend is added only when some axis carries more than one series name and no
                 // series is a pie, doughnut, pyramid or funnel, since those label their own
-                // points.
-                if (SeriesNamesPerAxis.Any(p => p.Count > 1) && chartControl.Series.All(p => p.ChartType != SeriesChartType.Pie && p.ChartType != SeriesChartType.Doughnut && p.ChartType != SeriesChartType.Pyramid && p.ChartType != SeriesChartType.Funnel))
+                // points. A chart rendered again keeps the legend it has.
+                if (chartControl.Legends.Count == 0 && SeriesNamesPerAxis.Any(p => p.Count > 1) && chartControl.Series.All(p => p.ChartType != SeriesChartType.Pie && p.ChartType != SeriesChartType.Doughnut && p.ChartType != SeriesChartType.Pyramid && p.ChartType != SeriesChartType.Funnel))
                 {
                     Legend legend = new Legend();
                     legend.Docking = Docking.Top;

@@ -53,8 +53,13 @@ namespace EvbeDex.HyperControls.HyperValidatedControls
         /// <param name="e">Event args</param>
         protected override void OnPreRender(EventArgs e)
         {
-            string script = String.Format("$('#{0}').val('{1}');\r\n", TextBox.ClientID, Common.XSS.XSSHelper.SanitizeForScript(TextBox.Text));
-            ScriptManager.RegisterStartupScript(this, GetType(), "setPword" + base.TextBox.ClientID, script, true);
+            // Only a value the page set for its first render is written back; what the user typed
+            // is never echoed into the page after a postback.
+            if (!Page.IsPostBack)
+            {
+                string script = String.Format("$('#{0}').val('{1}');\r\n", TextBox.ClientID, Common.XSS.XSSHelper.SanitizeForScript(TextBox.Text));
+                ScriptManager.RegisterStartupScript(this, GetType(), "setPword" + base.TextBox.ClientID, script, true);
+            }
             if (!AutoComplete) 
             {
                 TextBox.Attributes["autocomplete"] = "off";

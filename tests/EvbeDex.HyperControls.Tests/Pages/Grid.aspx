@@ -8,7 +8,7 @@
         return new[] {
             new Row { Id = page * 3 + 1, Name = "a<b>" + page, Count = 0, When = new DateTime(2026, 1, 2) },
             new Row { Id = page * 3 + 2, Name = "second" + page, Count = 1234, When = new DateTime(2026, 3, 4) },
-            new Row { Id = page * 3 + 3, Name = "third" + page, Count = 7, When = new DateTime(2026, 5, 6) } };
+            new Row { Id = page * 3 + 3, Name = "O'Brien" + page, Count = 7, When = new DateTime(2026, 5, 6) } };
     }
 
     protected void Page_Init(object sender, EventArgs e)
@@ -18,6 +18,7 @@
         Grid.Columns.Add(new HGNumberColumn("Count", "Count"));
         Grid.Columns.Add(new HGDateTimeColumn("When", "When") { DataFormatString = "{0:yyyy-MM-dd}" });
         Grid.Columns.Add(new HGLinkColumn("Id", "Link", "Id,Count", "item.aspx?id={0}&c={1}"));
+        Grid.Columns.Add(new HGSortColumn("Name", "Order"));
         Pager.HyperGridControl = "Grid";
         Pager.SetupPageLimits(3, 6);
     }
@@ -42,6 +43,7 @@
 <html><body><form id="form1" runat="server">
     <hc:HyperGrid ID="Grid" runat="server" />
     <hc:HyperPager ID="Pager" runat="server" OnPageChanged="Pager_PageChanged" />
+    <hc:HyperPager ID="Portal" runat="server" PortalRenderMode="true" TotalPages="6" CurrentPageIndex="3" />
     <p>checked: <asp:Literal ID="Checked" runat="server" /></p>
     <p>result: <asp:Literal ID="Result" runat="server" /></p>
 </form></body></html>

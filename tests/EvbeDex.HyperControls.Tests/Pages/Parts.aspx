@@ -14,6 +14,7 @@
         <hc:HyperPane ID="Right" runat="server">right pane</hc:HyperPane>
     </hc:HyperSplitter>
     <hc:HyperButton ID="Go" runat="server" Text="Go" OnClick="Go_Click" />
+    <hc:HyperButton ID="Report" runat="server" Text="Report" NavigateURL="report.aspx?month=5" NavigateTarget='Report "May"' />
     <hc:SpriteImage ID="Icon" runat="server" ImageName="Mail_Open.gif" />
     <hc:SessionKeyField ID="Key" runat="server" />
     <hc:HyperComplete ID="To" runat="server" />

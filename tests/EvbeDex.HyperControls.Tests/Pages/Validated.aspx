@@ -14,6 +14,7 @@
     }
 </script>
 <html><body><form id="form1" runat="server">
+    <asp:ScriptManager ID="Scripts" runat="server" />
     <hv:ValidatedTextBox ID="Name" runat="server" LabelText="Name" RequiresValue="true" />
     <hv:ValidatedPasswordBox ID="Password" runat="server" LabelText="Password" />
     <hv:ValidatedPasswordBox ID="Confirm" runat="server" LabelText="Confirm" RequiresMatchField="Password" />
