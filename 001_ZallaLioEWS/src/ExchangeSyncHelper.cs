@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using System.Threading;
-using EvbeDex.ZallaLio.MailStore.Data;
 using ZallaLio.Config.ExchangeWebServices;
 namespace ZallaLio.EWS
 {
@@ -103,8 +102,6 @@ namespace ZallaLio.EWS
         public static void OnDeletedAppointments(string emailAddress, List<string> guids){
             if (CacheCheck(emailAddress))
             {
-                User user;
-                Mailman.Get().GetUser(emailAddress, out user);
                 AddToAppointmentDeletionList(emailAddress, guids);
             }
         }
@@ -112,8 +109,6 @@ namespace ZallaLio.EWS
         public static void OnDeletedContacts(string emailAddress, List<string> guids){
             if (CacheCheck(emailAddress))
             {
-                User user;
-                Mailman.Get().GetUser(emailAddress, out user);
                 AddToContactDeletionList(emailAddress, guids);
             }
         }
@@ -121,8 +116,6 @@ namespace ZallaLio.EWS
         public static void OnDeletedTask(string emailAddress, string guid){
             if (CacheCheck(emailAddress))
             {
-                User user;
-                Mailman.Get().GetUser(emailAddress, out user);
                 AddToTaskDeletionList(emailAddress, guid);
             }
         }
@@ -154,7 +147,6 @@ namespace ZallaLio.EWS
                     AddtoFolderModificationsList(emailAddress, newName.Replace('/', '\\'), EWSModificationType.Modify);
                 }
                 catch{
-                    ;
                 }
             }
         }
@@ -216,14 +208,13 @@ namespace ZallaLio.EWS
                     if (mod.modDate <= timeSince) {
                         // The bound is inclusive, so an entry stamped exactly at timeSince is returned
                         // again on the next call with that same time.
-                        var result = cache.modifications.Where(m => m.modDate >= timeSince).ToList();
-                        result.ForEach(m => modifications.Add(m));
+                        modifications.AddRange(cache.modifications.Where(m => m.modDate >= timeSince));
                     }
                     else
-                        modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, timeSince);
+                        modifications = FromModificationsFile(emailAddress, timeSince);
                 }
                 else 
-                    modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, timeSince);
+                    modifications = FromModificationsFile(emailAddress, timeSince);
             }
                 
             return modifications;
@@ -323,14 +314,13 @@ namespace ZallaLio.EWS
             lock (user.EWSModLocker){
                 if (cache.contactTaskDeletions.Count > 0){
                     if (cache.contactTaskDeletions.First().deletionTime < timeSince){
-                        var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "TASK").ToList();
-                        result.ForEach(m => deletions.Add(m));
+                        deletions.AddRange(cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "TASK"));
                     }
                     else
-                        deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "TASK");
+                        deletions = FromContactTaskDeletionFile(emailAddress, timeSince, "TASK");
                 }
                 else
-                    deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "TASK");
+                    deletions = FromContactTaskDeletionFile(emailAddress, timeSince, "TASK");
             }
             return deletions;
         }
@@ -347,14 +337,13 @@ namespace ZallaLio.EWS
             lock (user.EWSModLocker){
                 if (cache.contactTaskDeletions.Count > 0){
                     if (cache.contactTaskDeletions.First().deletionTime < timeSince){
-                        var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "APPOINTMENT").ToList();
-                        result.ForEach(m => deletions.Add(m));
+                        deletions.AddRange(cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "APPOINTMENT"));
                     }
                     else
-                        deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "APPOINTMENT");
+                        deletions = FromContactTaskDeletionFile(emailAddress, timeSince, "APPOINTMENT");
                 }
                 else
-                    deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "APPOINTMENT");
+                    deletions = FromContactTaskDeletionFile(emailAddress, timeSince, "APPOINTMENT");
             }
             return deletions;
         }
@@ -371,14 +360,13 @@ namespace ZallaLio.EWS
             lock (user.EWSModLocker){
                 if (cache.contactTaskDeletions.Count > 0){
                     if (cache.contactTaskDeletions.First().deletionTime < timeSince) {
-                        var result = cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "CONTACT").ToList();
-                        result.ForEach(m => deletions.Add(m));
+                        deletions.AddRange(cache.contactTaskDeletions.Where(m => m.deletionTime >= timeSince && m.type == "CONTACT"));
                     }
                     else
-                        deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "CONTACT");
+                        deletions = FromContactTaskDeletionFile(emailAddress, timeSince, "CONTACT");
                 }
                 else
-                    deletions = EWS.ExchangeSyncHelper.FromContactTaskDeletionFile(emailAddress, timeSince, "CONTACT");
+                    deletions = FromContactTaskDeletionFile(emailAddress, timeSince, "CONTACT");
             }
             return deletions;
         }
@@ -400,22 +388,20 @@ namespace ZallaLio.EWS
                     string guid;
                     DateTime deletionTime;
                     string deleteType;
-                    {
-                        try{
-                            reader = new BinaryReader(new FileStream(modifPath, FileMode.Open, FileAccess.Read));
-                            while (reader.PeekChar() != -1){
-                                guid = reader.ReadString();
-                                deletionTime = DateTime.FromBinary(reader.ReadInt64());
-                                deleteType = reader.ReadString();
-                                if (deletionTime >= timeSince && deleteType == type)
-                                    deletions.Add(new EWSContactTaskDeletion() { GUID = guid, deletionTime = deletionTime, type = type });
-                            }
+                    try{
+                        reader = new BinaryReader(new FileStream(modifPath, FileMode.Open, FileAccess.Read));
+                        while (reader.PeekChar() != -1){
+                            guid = reader.ReadString();
+                            deletionTime = DateTime.FromBinary(reader.ReadInt64());
+                            deleteType = reader.ReadString();
+                            if (deletionTime >= timeSince && deleteType == type)
+                                deletions.Add(new EWSContactTaskDeletion() { GUID = guid, deletionTime = deletionTime, type = type });
+                        }
+                        reader.Close();
+                    }
+                    catch{
+                        if (reader != null)
                             reader.Close();
-                        }
-                        catch{
-                            if (reader != null)
-                                reader.Close();
-                        }
                     }
                 }
 
@@ -435,14 +421,13 @@ namespace ZallaLio.EWS
             lock (user.EWSModLocker){
                 if (cache.folderModifications.Count > 0){
                     if (cache.folderModifications.First().modDate < timeSince) {
-                        var result = cache.folderModifications.Where(m => m.modDate >= timeSince).ToList();
-                        result.ForEach(m => folderMods.Add(m));
+                        folderMods.AddRange(cache.folderModifications.Where(m => m.modDate >= timeSince));
                     }
                     else
-                        folderMods = EWS.ExchangeSyncHelper.FromFolderModificationFile(emailAddress, timeSince);
+                        folderMods = FromFolderModificationFile(emailAddress, timeSince);
                 }
                 else
-                    folderMods = EWS.ExchangeSyncHelper.FromFolderModificationFile(emailAddress, timeSince);
+                    folderMods = FromFolderModificationFile(emailAddress, timeSince);
             }
             return folderMods;
         }
@@ -465,25 +450,23 @@ namespace ZallaLio.EWS
                     EWSModificationType modType;
                     uint uid;
                     DateTime modDate;
-                    {
-                        try{
-                            modifReader = new BinaryReader(new FileStream(modifPath, FileMode.Open, FileAccess.Read));
-                            // A truncated or unreadable record throws, and the catch then returns
-                            // only the records read before it.
-                            while (modifReader.PeekChar() != -1){
-                                modType = (EWSModificationType)modifReader.ReadInt32();
-                                folderID = modifReader.ReadString();
-                                uid = modifReader.ReadUInt32();
-                                modDate = DateTime.FromBinary(modifReader.ReadInt64());
-                                if (modDate >= timeSince)
-                                    modifications.Add(new EWSModification() { modDate = modDate, modType = modType, uid = uid, folderID = folderID });
-                            }
+                    try{
+                        modifReader = new BinaryReader(new FileStream(modifPath, FileMode.Open, FileAccess.Read));
+                        // A truncated or unreadable record throws, and the catch then returns
+                        // only the records read before it.
+                        while (modifReader.PeekChar() != -1){
+                            modType = (EWSModificationType)modifReader.ReadInt32();
+                            folderID = modifReader.ReadString();
+                            uid = modifReader.ReadUInt32();
+                            modDate = DateTime.FromBinary(modifReader.ReadInt64());
+                            if (modDate >= timeSince)
+                                modifications.Add(new EWSModification() { modDate = modDate, modType = modType, uid = uid, folderID = folderID });
+                        }
+                        modifReader.Close();
+                    }
+                    catch{
+                        if (modifReader != null)
                             modifReader.Close();
-                        }
-                        catch{
-                            if (modifReader != null)
-                                modifReader.Close();
-                        }
                     }
                 }
             }
@@ -505,22 +488,20 @@ namespace ZallaLio.EWS
                     EWSModificationType modType;
                     DateTime modDate;
                     string folderID;
-                    {
-                        try{
-                            modifReader = new BinaryReader(new FileStream(modifPath, FileMode.Open, FileAccess.Read));
-                            while (modifReader.PeekChar() != -1){
-                                modType = (EWSModificationType)modifReader.ReadInt32();
-                                folderID = modifReader.ReadString();
-                                modDate = DateTime.FromBinary(modifReader.ReadInt64());
-                                if (modDate >= timeSince)
-                                    folderMods.Add(new EWSFolderModification() { folderID = folderID, modType = modType, modDate = modDate });
-                            }
+                    try{
+                        modifReader = new BinaryReader(new FileStream(modifPath, FileMode.Open, FileAccess.Read));
+                        while (modifReader.PeekChar() != -1){
+                            modType = (EWSModificationType)modifReader.ReadInt32();
+                            folderID = modifReader.ReadString();
+                            modDate = DateTime.FromBinary(modifReader.ReadInt64());
+                            if (modDate >= timeSince)
+                                folderMods.Add(new EWSFolderModification() { folderID = folderID, modType = modType, modDate = modDate });
+                        }
+                        modifReader.Close();
+                    }
+                    catch{
+                        if (modifReader != null)
                             modifReader.Close();
-                        }
-                        catch{
-                            if (modifReader != null)
-                                modifReader.Close();
-                        }
                     }
                 }
             }
@@ -610,13 +591,11 @@ namespace ZallaLio.EWS
         /// This blocks, polling every 50 ms, until no message-change write is marked as active.
         /// </summary>
         public static void CleanupAndKill(){
-            while (EWS.ExchangeSyncHelper.IsWriting()) { Thread.Sleep(50); }
+            while (IsWriting()) { Thread.Sleep(50); }
         }
 
         public static void AddItemCopiedModification(string emailAddress, string folderPath, uint[] uids){
             if (CacheCheck(emailAddress)){
-                User user;
-                Mailman.Get().GetUser(emailAddress, out user);
                 AddToModificationsList(emailAddress, folderPath.Replace('/', '\\'), uids.ToList(), EWSModificationType.Add);
             }
         }
@@ -627,8 +606,7 @@ namespace ZallaLio.EWS
         /// </summary>
         private static string EncodeTo64(string toEncode){
             byte[] toEncodeAsBytes = System.Text.Encoding.ASCII.GetBytes(toEncode);
-            string returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(toEncodeAsBytes);
         }
 
         /// <summary>
@@ -669,21 +647,21 @@ namespace ZallaLio.EWS
         }
 
         public static string GetFolderID(string mailboxPath, string emailAddress, string folderPath){
-            var cache = ExchangeSyncHelper.FetchFromCache(emailAddress);
+            var cache = FetchFromCache(emailAddress);
             if (!cache.folderIDLookup.ContainsKey(folderPath.ToLowerInvariant()) && folderPath.StartsWith("publicfoldersroot*\\")){
                 string ownerUser = folderPath.Replace("publicfoldersroot*\\", "").Split('|')[0];
                 string ownerEmail = ownerUser + '@' + emailAddress.Split('@')[1];
                 string folderName = folderPath.Split('|')[1];
-                var ownerCache = ExchangeSyncHelper.FetchFromCache(ownerEmail);
+                var ownerCache = FetchFromCache(ownerEmail);
                 string folderPathID = ownerCache.folderIDLookup.ContainsKey(folderName.ToLowerInvariant()) ?
                     ownerCache.folderIDLookup[folderName.ToLowerInvariant()] : AddNewFolderIDEntry("unused", ownerEmail, folderName);    
-                ExchangeSyncHelper.AddNewFolderIDEntrySpecific(emailAddress, folderPath, folderPathID);
+                AddNewFolderIDEntrySpecific(emailAddress, folderPath, folderPathID);
                 return folderPathID;
             }
             // An unknown path gets a fresh ID on first lookup, so this call always returns an ID
             // and persists the new entry.
             if (!cache.folderIDLookup.ContainsKey(folderPath.ToLowerInvariant())){
-                AddNewFolderIDEntrySpecific(emailAddress, folderPath, EWS.ExchangeSyncHelper.EncodeTo64(Guid.NewGuid().ToString()));
+                AddNewFolderIDEntrySpecific(emailAddress, folderPath, EncodeTo64(Guid.NewGuid().ToString()));
             }
 
             return cache.folderIDLookup[folderPath.ToLowerInvariant()];
@@ -719,7 +697,7 @@ namespace ZallaLio.EWS
         /// used only for a new path.
         /// </summary>
         public static string AddNewFolderIDEntry(string mailboxPath, string emailAddress, string folderPath){
-            string id = EWS.ExchangeSyncHelper.EncodeTo64(Guid.NewGuid().ToString());
+            string id = EncodeTo64(Guid.NewGuid().ToString());
             var cache = FetchFromCache(emailAddress);
             if (cache.folderIDLookup.ContainsKey(folderPath.ToLowerInvariant()))
                 return cache.folderIDLookup[folderPath.ToLowerInvariant()];
@@ -744,9 +722,8 @@ namespace ZallaLio.EWS
         private static void SaveFolderIDS(string emailAddress, Dictionary<string, string> ewsFolders){
             User user;
             Mailman.Get().GetUser(emailAddress, out user);
-            string mailboxPath = user.MailboxPath;
             lock (user.EWSFolderIDLocker){
-                string path = mailboxPath + "EWS_FolderID.xml";
+                string path = user.MailboxPath + EWSPaths.FolderIDPath;
                 XmlTextWriter writer = new XmlTextWriter(path, System.Text.Encoding.UTF8);
                 writer.Formatting = Formatting.Indented;
                 writer.WriteStartDocument();
@@ -774,7 +751,7 @@ namespace ZallaLio.EWS
         private static Dictionary<string, string> LoadFolderIDS(string mailboxPath, string emailAddress){
             string path = mailboxPath + EWSPaths.FolderIDPath;
             if (!File.Exists(path))
-                ExchangeSyncHelper.GenerateFolderIDS(mailboxPath, emailAddress);
+                GenerateFolderIDS(mailboxPath, emailAddress);
             User user;
             Mailman.Get().GetUser(emailAddress, out user);
             Dictionary<string, string> ewsFolders = new Dictionary<string, string>();
@@ -784,16 +761,16 @@ namespace ZallaLio.EWS
                 // fetched.
                 reader.XmlResolver = null;
                 string id = "";
-                string p = "";
+                string folderPath = "";
 
                     try{
                         while (reader.Read()){
                             if (reader.NodeType == XmlNodeType.Element && reader.Name.ToLowerInvariant() == "mailbox"){
                                 id = reader.GetAttribute("ID");
-                                p = reader.GetAttribute("Path").ToLowerInvariant();
+                                folderPath = reader.GetAttribute("Path").ToLowerInvariant();
                                 // A duplicate path throws inside the try, and the folders read up
                                 // to that point are returned.
-                                ewsFolders.Add(p, id);
+                                ewsFolders.Add(folderPath, id);
                             }
                         }
                         reader.Close();
@@ -826,7 +803,7 @@ namespace ZallaLio.EWS
             foreach (MailboxInfo mailbox in mboxMgr.MailboxNames){
                 folders.Add(mailbox.name.ToLowerInvariant(), EncodeTo64(Guid.NewGuid().ToString()));
             }
-            ExchangeSyncHelper.SaveFolderIDS(email, folders);
+            SaveFolderIDS(email, folders);
         }
 
         /// <summary>
@@ -840,8 +817,8 @@ namespace ZallaLio.EWS
                 lock (user.EWSFolderIDLocker){
                     if (File.Exists(user.MailboxPath + EWSPaths.FolderIDPath))
                         File.Delete(user.MailboxPath + EWSPaths.FolderIDPath);
-                    if (File.Exists(user.MailboxPath + EWSPaths.device))
-                        File.Delete(user.MailboxPath + EWSPaths.device);
+                    if (File.Exists(user.MailboxPath + EWSPaths.DevicePath))
+                        File.Delete(user.MailboxPath + EWSPaths.DevicePath);
                 }
                 lock (user.EWSModLocker){
                     if (File.Exists(user.MailboxPath + EWSPaths.ModificationsPath))
@@ -875,19 +852,19 @@ namespace ZallaLio.EWS
                 return true;
             }
             else{
-                if (File.Exists(user.MailboxPath + EWSPaths.device)){
+                if (File.Exists(user.MailboxPath + EWSPaths.DevicePath)){
                     lock (user.EWSFolderIDLocker){
                         DateTime lastAccess = DateTime.MinValue;
-                        BinaryReader p = null;
+                        BinaryReader reader = null;
                         try{
-                            p = new BinaryReader(new FileStream(user.MailboxPath + EWSPaths.device, FileMode.Open, FileAccess.Read));
-                            p.ReadUInt32();
-                            lastAccess = DateTime.FromBinary(p.ReadInt64());
-                            p.Close();
+                            reader = new BinaryReader(new FileStream(user.MailboxPath + EWSPaths.DevicePath, FileMode.Open, FileAccess.Read));
+                            reader.ReadUInt32();
+                            lastAccess = DateTime.FromBinary(reader.ReadInt64());
+                            reader.Close();
                         }
                         catch{
-                            if (p != null)
-                                p.Close();
+                            if (reader != null)
+                                reader.Close();
                         }
                         // An unreadable device file still returns true, with DateTime.MinValue as
                         // the time.
@@ -927,8 +904,8 @@ namespace ZallaLio.EWS
                 cache = EWSCache.GetCache(emailAddress);
                 cache.folderIDLookup = LoadFolderIDS(user.MailboxPath, emailAddress);
                 cache.subscriptionList = new List<EWSSubscription>();
-                cache.modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
-                cache.folderModifications = EWS.ExchangeSyncHelper.FromFolderModificationFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
+                cache.modifications = FromModificationsFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
+                cache.folderModifications = FromFolderModificationFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
             }
             return cache;
         }
@@ -947,8 +924,8 @@ namespace ZallaLio.EWS
                 cache = EWSCache.GetCache(emailAddress);
                 cache.folderIDLookup = LoadFolderIDS(user.MailboxPath, emailAddress);
                 cache.subscriptionList = new List<EWSSubscription>();
-                cache.modifications = EWS.ExchangeSyncHelper.FromModificationsFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
-                cache.folderModifications = EWS.ExchangeSyncHelper.FromFolderModificationFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
+                cache.modifications = FromModificationsFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
+                cache.folderModifications = FromFolderModificationFile(emailAddress, DateTime.UtcNow.AddMinutes(-8));
             }
             return cache;
         }    

@@ -72,8 +72,3 @@ namespace EvbeDex.ZallaLio.MailStore.Caching
         }
     }
 }
-
-namespace EvbeDex.ZallaLio.MailStore.Data
-{
-    // Imported by ExchangeSyncHelper; nothing in it is used.
-}

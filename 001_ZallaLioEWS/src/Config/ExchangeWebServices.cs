@@ -64,6 +64,6 @@ namespace ZallaLio.Config.ExchangeWebServices
         public const string FolderChangePath = "EWS_FolderChanges.dat";
         public const string ContactsTaskDeletionPath = "EWS_ContactTaskDeletions.dat";
         public const string SubscriptionPath = "EWS_Subscriptions.dat";
-        public const string device = "EWS_Device.dat";
+        public const string DevicePath = "EWS_Device.dat";
     }
 }
