@@ -34,7 +34,7 @@ namespace EwsExample
             ExchangeSyncHelper.SubscribeToMailStoreEvents();
             DateTime start = DateTime.UtcNow.AddSeconds(-1);
 
-            Console.WriteLine("== E2 folder IDs");
+            Console.WriteLine("== folder IDs");
             string inboxID = ExchangeSyncHelper.GetFolderID(mailbox, Email, "inbox");
             Console.WriteLine("inbox -> " + inboxID + ", back to " + ExchangeSyncHelper.GetFolderPathFromID(Email, inboxID));
             Console.WriteLine("EWS_FolderID.xml written: " + File.Exists(mailbox + "EWS_FolderID.xml"));
@@ -50,20 +50,20 @@ namespace EwsExample
             ExchangeSyncHelper.RemoveFolderIDEntry(Email, mailbox, "archive\\journal");
             Console.WriteLine("removed: " + (ExchangeSyncHelper.GetFolderPathFromID(Email, notesID) ?? "(no such ID)"));
 
-            Console.WriteLine("== E1 subscriptions");
+            Console.WriteLine("== subscriptions");
             string subscription = ExchangeSyncHelper.SubscribeEvents(mailbox, Email, new[] { inboxID }, 5, 30);
             Console.WriteLine("subscription " + subscription + ": events " + ExchangeSyncHelper.GetSubscriptionEvents(mailbox, Email, subscription)
                 + ", folders " + string.Join(",", ExchangeSyncHelper.GetSubscriptionFolders(mailbox, Email, subscription)));
             Console.WriteLine("unsubscribed: " + ExchangeSyncHelper.Unsubscribe(mailbox, Email, subscription) + ", events now " + ExchangeSyncHelper.GetSubscriptionEvents(mailbox, Email, subscription));
 
-            Console.WriteLine("== E3 message changes");
+            Console.WriteLine("== message changes");
             MailStoreEventNotifier.EmailUpdatedDelegate(Email, "inbox", new List<uint> { 1, 2 });
             MailStoreEventNotifier.EmailMessagesDeletedDelegate(Email, "inbox/projects", new List<uint> { 3 });
             ExchangeSyncHelper.AddItemCopiedModification(Email, "sent", new uint[] { 4 });
             foreach (var mod in ExchangeSyncHelper.GetModificationsSince(Email, start))
                 Console.WriteLine("  " + mod.modType + " uid " + mod.uid + " in " + ExchangeSyncHelper.GetFolderPathFromID(Email, mod.folderID));
 
-            Console.WriteLine("== E4 folder changes");
+            Console.WriteLine("== folder changes");
             Directory.CreateDirectory(Path.Combine(home, "drafts"));
             MailStoreEventNotifier.MailboxCreatedDelegate(Email, "drafts");
             string draftsID = ExchangeSyncHelper.GetFolderID(mailbox, Email, "drafts");
@@ -75,7 +75,7 @@ namespace EwsExample
             foreach (var mod in ExchangeSyncHelper.GetFolderModificationsSince(Email, start))
                 Console.WriteLine("  " + mod.modType + " " + (ExchangeSyncHelper.GetFolderPathFromID(Email, mod.folderID) ?? "(deleted folder)") + " " + mod.folderID);
 
-            Console.WriteLine("== E5 PIM deletions");
+            Console.WriteLine("== PIM deletions");
             ExchangeSyncHelper.OnDeletedAppointments(Email, new List<string> { "appointment-1" });
             ExchangeSyncHelper.OnDeletedContacts(Email, new List<string> { "contact-1", "contact-2" });
             ExchangeSyncHelper.OnDeletedTask(Email, "task-1");
@@ -86,7 +86,7 @@ namespace EwsExample
             foreach (var deletion in ExchangeSyncHelper.GetTaskDeletionsSince(Email, start))
                 Console.WriteLine("  task " + deletion.GUID);
 
-            Console.WriteLine("== E6 status and clean-up");
+            Console.WriteLine("== status and clean-up");
             DateTime lastSync;
             Console.WriteLine("synced: " + ExchangeSyncHelper.CheckEWSSync(Email, out lastSync) + ", last " + lastSync.ToString("u"));
             ExchangeSyncHelper.CreateSharedModFile("mary@example.com");

@@ -58,7 +58,7 @@ namespace ZallaLio.EWS.Tests
         }
 
         [Fact]
-        public void E1_EventSubscriptions()
+        public void EventSubscriptions()
         {
             string email = store.NewUser("inbox");
             string mailbox = MailStoreFixture.MailboxPath(email);
@@ -74,7 +74,7 @@ namespace ZallaLio.EWS.Tests
         }
 
         [Fact]
-        public void E2_FolderIDs()
+        public void FolderIDs()
         {
             string email = store.NewUser("inbox\\sub".Replace('\\', Path.DirectorySeparatorChar), "sent");
             string owner = store.NewUser("shared");
@@ -105,7 +105,7 @@ namespace ZallaLio.EWS.Tests
         }
 
         [Fact]
-        public void E3_MessageChangeJournal()
+        public void MessageChangeJournal()
         {
             string email = store.NewUser("inbox", "inbox\\sub".Replace('\\', Path.DirectorySeparatorChar));
             string mailbox = MailStoreFixture.MailboxPath(email);
@@ -136,7 +136,7 @@ namespace ZallaLio.EWS.Tests
         }
 
         [Fact]
-        public void E4_FolderChangeJournal()
+        public void FolderChangeJournal()
         {
             string email = store.NewUser("inbox");
             string mailbox = MailStoreFixture.MailboxPath(email);
@@ -166,7 +166,7 @@ namespace ZallaLio.EWS.Tests
         }
 
         [Fact]
-        public void E5_PimDeletions()
+        public void PimDeletions()
         {
             string email = store.NewUser("inbox");
             ExchangeSyncHelper.GetFolderID(MailStoreFixture.MailboxPath(email), email, "inbox");
@@ -193,7 +193,7 @@ namespace ZallaLio.EWS.Tests
         }
 
         [Fact]
-        public void E6_StatusAndCleanup()
+        public void StatusAndCleanup()
         {
             string email = store.NewUser("inbox");
             string mailbox = MailStoreFixture.MailboxPath(email);
