@@ -58,8 +58,7 @@ namespace ZallaLio.WebDAV {
                     // Parse runs before Process so that a bad request body throws before the
                     // provider is asked to do anything.
                     Command.Parse();
-                    CommandResult ToReturn = Command.Process();
-                    return ToReturn;
+                    return Command.Process();
                 }
             } catch (WebDAVInvalidPathException) {
                 return new CommandResult() { ResultCode = 404, ResultError = "Not Found" };

@@ -8,7 +8,6 @@ using ZallaLio.WebDAV.HelperClasses;
 using ZallaLio.WebDAV.ResourceProvider;
 using ZallaLio.WebDAV.Resources;
 using ZallaLio.WebDAV.Property;
-using ZallaLio.WebDAV.Defaults;
 using EvbeDex.Common.XmlParser;
 using ZallaLio.WebDAV.Exceptions;
 

@@ -7,7 +7,6 @@ using System.Xml;
 using ZallaLio.WebDAV.HelperClasses; using ZallaLio.WebDAV.Exceptions;
 using ZallaLio.WebDAV.ResourceProvider;
 using ZallaLio.WebDAV.Property;
-using ZallaLio.WebDAV.Defaults;
 using EvbeDex.Common.XmlParser;
 
 namespace ZallaLio.WebDAV.Commands

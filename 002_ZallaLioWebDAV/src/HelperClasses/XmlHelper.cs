@@ -28,7 +28,7 @@ namespace ZallaLio.WebDAV.HelperClasses {
             writer.WriteStartElement("response", Namespaces.DAV);
             writer.WriteElementString("href", Namespaces.DAV, resource.ResourcePath);
             writer.WriteStartElement("propstat", Namespaces.DAV);
-            writer.WriteElementString("status", Namespaces.DAV, "HTTP/1.1 200 OK");
+            writer.WriteElementString("status", Namespaces.DAV, ResponseCodes._200);
             writer.WriteStartElement("prop", Namespaces.DAV);
             // For a property-names request only the empty element names are written, with no
             // values.
@@ -46,7 +46,7 @@ namespace ZallaLio.WebDAV.HelperClasses {
             // The 404 propstat is left out entirely when every requested property was found.
             if (NotFound.Count > 0) {
                 writer.WriteStartElement("propstat", Namespaces.DAV);
-                writer.WriteElementString("status", Namespaces.DAV, "HTTP/1.1 404 Not Found");
+                writer.WriteElementString("status", Namespaces.DAV, ResponseCodes._404);
                 writer.WriteStartElement("prop", Namespaces.DAV);
                 foreach (WebDAVProperty prop in NotFound) {
                     prop.ToXML(writer);

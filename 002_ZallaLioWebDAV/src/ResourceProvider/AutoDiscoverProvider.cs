@@ -87,12 +87,10 @@ namespace ZallaLio.WebDAV.ResourceProvider {
         /// Gets the address book home set path
         /// </summary>
         private WebDAVProperty ContactHomeSet() {
-            // The local variable is named CalHomeSet, but this builds the CardDAV
-            // addressbook-home-set property.
-            WebDAVProperty CalHomeSet = new WebDAVProperty("addressbook-home-set", Types.Namespaces.CardDAV, "");
+            WebDAVProperty ContactHomeSet = new WebDAVProperty("addressbook-home-set", Types.Namespaces.CardDAV, "");
             WebDAVProperty HomeSetPathSimple = new WebDAVProperty("href", Types.Namespaces.DAV, this.Context.VirtualAppPath() + "WebDAV/");
-            CalHomeSet.SubProperties.Add(HomeSetPathSimple);
-            return CalHomeSet;
+            ContactHomeSet.SubProperties.Add(HomeSetPathSimple);
+            return ContactHomeSet;
         }
         #endregion
         

@@ -110,25 +110,25 @@ namespace ZallaLio.WebDAV.ResourceProvider
 
         private WebDAVProperty CurrentUserPrincipal()
         {
-            WebDAVProperty resourceType = new WebDAVProperty("current-user-principal", "DAV:", "");
-            WebDAVProperty collectionProp = new WebDAVProperty("href", "DAV:", Context.VirtualAppPath() + "WebDAV/");
-            resourceType.SubProperties.Add(collectionProp);
-            return resourceType;
+            WebDAVProperty property = new WebDAVProperty("current-user-principal", "DAV:", "");
+            WebDAVProperty hrefProperty = new WebDAVProperty("href", "DAV:", Context.VirtualAppPath() + "WebDAV/");
+            property.SubProperties.Add(hrefProperty);
+            return property;
         }
 
         private WebDAVProperty CalHomeSet()
         {
-            WebDAVProperty resourceType = new WebDAVProperty("calendar-home-set", "urn:ietf:params:xml:ns:caldav", "");
-            WebDAVProperty collectionProp = new WebDAVProperty("href", "DAV:", Context.VirtualAppPath() + "WebDAV/");
-            resourceType.SubProperties.Add(collectionProp);
-            return resourceType;
+            WebDAVProperty property = new WebDAVProperty("calendar-home-set", "urn:ietf:params:xml:ns:caldav", "");
+            WebDAVProperty hrefProperty = new WebDAVProperty("href", "DAV:", Context.VirtualAppPath() + "WebDAV/");
+            property.SubProperties.Add(hrefProperty);
+            return property;
         }
         private WebDAVProperty ContactHomeSet()
         {
-            WebDAVProperty resourceType = new WebDAVProperty("addressbook-home-set", "urn:ietf:params:xml:ns:carddav", "");
-            WebDAVProperty collectionProp = new WebDAVProperty("href", "DAV:", Context.VirtualAppPath() + "WebDAV/");
-            resourceType.SubProperties.Add(collectionProp);
-            return resourceType;
+            WebDAVProperty property = new WebDAVProperty("addressbook-home-set", "urn:ietf:params:xml:ns:carddav", "");
+            WebDAVProperty hrefProperty = new WebDAVProperty("href", "DAV:", Context.VirtualAppPath() + "WebDAV/");
+            property.SubProperties.Add(hrefProperty);
+            return property;
         }
         /// <summary>
         /// The null test keeps the two child collections from being added twice. It must run before
@@ -146,13 +146,13 @@ namespace ZallaLio.WebDAV.ResourceProvider
 
         private CollectionResource AddContactResource()
         {
-            CollectionResource calResource = new CollectionResource();
-            calResource.Properties.Add(new WebDAVProperty("resourcepath", "DAV:", Context.VirtualAppPath() + "WebDAV/ab/"));
-            calResource.Properties.Add(new WebDAVProperty("displayname", "DAV:", "My Contacts"));
+            CollectionResource contactResource = new CollectionResource();
+            contactResource.Properties.Add(new WebDAVProperty("resourcepath", "DAV:", Context.VirtualAppPath() + "WebDAV/ab/"));
+            contactResource.Properties.Add(new WebDAVProperty("displayname", "DAV:", "My Contacts"));
             WebDAVProperty resourceTypeProperty = new WebDAVProperty("resourcetype", "DAV:", "");
             resourceTypeProperty.SubProperties.Add(new WebDAVProperty("collection", "DAV:", ""));
             resourceTypeProperty.SubProperties.Add(new WebDAVProperty("addressbook", "urn:ietf:params:xml:ns:carddav", ""));
-            calResource.Properties.Add(resourceTypeProperty);
+            contactResource.Properties.Add(resourceTypeProperty);
 
             // Apple needs this
             WebDAVProperty thisProperty = new WebDAVProperty("current-user-privilege-set", "DAV:", "");
@@ -162,9 +162,9 @@ namespace ZallaLio.WebDAV.ResourceProvider
             privSubProperty.SubProperties.Add(new WebDAVProperty("write-properties", "DAV:", ""));
             privSubProperty.SubProperties.Add(new WebDAVProperty("write-content", "DAV:", ""));
             thisProperty.SubProperties.Add(privSubProperty);
-            calResource.Properties.Add(thisProperty);
+            contactResource.Properties.Add(thisProperty);
 
-            return calResource;
+            return contactResource;
         }
         /// <summary>
         /// If the colour lookup throws, the calendar still gets the default colour so the property

@@ -33,9 +33,9 @@ namespace ZallaLio.WebDAV.Resources {
             get {
                 // The path is read from the "resourcepath" property; if it is missing, the path is
                 // empty, which then appears as an empty href.
-                WebDAVProperty Temp = this.Properties["resourcepath"];
-                if (Temp != null) {
-                    return Temp.Value;
+                WebDAVProperty PathProperty = this.Properties["resourcepath"];
+                if (PathProperty != null) {
+                    return PathProperty.Value;
                 }
                 return "";
             }

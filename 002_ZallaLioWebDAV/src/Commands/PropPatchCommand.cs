@@ -107,10 +107,8 @@ namespace ZallaLio.WebDAV.Commands
         {
             try
             {
-                var authInfo = new ZallaLio.WebDAV.HelperClasses.AuthenticationInfo(Context.Request.Headers["Authorization"]);
-                CalendarData calData = null;
-
-                calData = RemoteMail.LoadUserCalProperties(bypass, authInfo.UserName);
+                var authInfo = new AuthenticationInfo(Context.Request.Headers["Authorization"]);
+                CalendarData calData = RemoteMail.LoadUserCalProperties(bypass, authInfo.UserName);
                 foreach (var prop in updateProperties)
                 {
                     //look for subproperties with text values
