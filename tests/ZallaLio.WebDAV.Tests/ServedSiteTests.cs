@@ -20,7 +20,7 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W1_BasicAuthentication()
+        public void BasicAuthentication()
         {
             foreach (var denied in new[] { site.Send("PROPFIND", "WebDAV/", user: null), site.Send("PROPFIND", "WebDAV/", password: "wrong"), site.Send("PROPFIND", "WebDAV/", user: "bob@example.com") })
             {
@@ -32,7 +32,7 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W2_OptionsGivesAllowAndDav()
+        public void OptionsGivesAllowAndDav()
         {
             var response = site.Send("OPTIONS", "WebDAV/");
             Assert.Equal(200, (int)response.StatusCode);
@@ -43,7 +43,7 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W3_Discovery()
+        public void Discovery()
         {
             string depth1 = SiteFixture.Text(site.Send("PROPFIND", "WebDAV/", depth: "1"));
             Assert.Contains("<D:href>/WebDAV/</D:href>", depth1);
@@ -71,7 +71,7 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W4_PropPatchStoresCalendarColor()
+        public void PropPatchStoresCalendarColor()
         {
             var patched = site.Send("PROPPATCH", "WebDAV/", string.Format(PropPatchColor, "#ff0000"), user: "carol@example.com", password: "carol");
             Assert.Equal(207, (int)patched.StatusCode);
@@ -85,7 +85,7 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W7_ErrorsAndLog()
+        public void ErrorsAndLog()
         {
             Assert.Equal(400, (int)site.Send("PROPFIND", "WebDAV/", "<D:propfind xmlns:D=\"DAV:\"/>").StatusCode);
             Assert.Equal(400, (int)site.Send("PROPFIND", "WebDAV/", "<D:propfind xmlns:D=\"DAV:\"><D:bogus/></D:propfind>").StatusCode);
@@ -101,10 +101,10 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W5_PutGetDeleteItems()
+        public void PutGetDeleteItems()
         {
             string item = "WebDAV/cal/" + Guid.NewGuid().ToString("N") + ".ics";
-            string text = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nSUMMARY:W5\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
+            string text = "BEGIN:VCALENDAR\r\nBEGIN:VEVENT\r\nSUMMARY:Meeting\r\nEND:VEVENT\r\nEND:VCALENDAR\r\n";
             Assert.Equal(201, (int)site.Send("PUT", item, text, contentType: "text/calendar").StatusCode);
             var got = site.Send("GET", item);
             Assert.Equal(200, (int)got.StatusCode);
@@ -120,7 +120,7 @@ namespace ZallaLio.WebDAV.Tests
         }
 
         [Fact]
-        public void W6_Reports()
+        public void Reports()
         {
             string run = Guid.NewGuid().ToString("N");
             foreach (string name in new[] { "a", "b" })
