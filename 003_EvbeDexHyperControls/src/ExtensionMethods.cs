@@ -84,7 +84,3 @@ public static class ExtensionMethods
 		items.Add(new ListItem(text, value));
 	}
 }
-
-namespace System.System_ExtensionMethods7BCA73B06BAB478aA3AC6AC60979BA25
-{
-}

@@ -69,8 +69,7 @@ namespace EvbeDex.HyperControls
                 else
                 {
                     // Any other value is shown as formatted text instead of a check box.
-                    string str = String.Format(this.DataFormatString, o);
-                    return str;
+                    return String.Format(this.DataFormatString, o);
                 }
             }
         }

@@ -4,7 +4,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web;
 using System.Xml.Serialization;
-using System.System_ExtensionMethods7BCA73B06BAB478aA3AC6AC60979BA25;
 namespace EvbeDex.HyperControls
 {
     /// <summary>

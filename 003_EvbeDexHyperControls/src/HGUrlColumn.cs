@@ -73,10 +73,7 @@ namespace EvbeDex.HyperControls
                 }
             }
 
-            {
-                string ret = String.Format(NavigateUrlFormatString, urlVal.ToArray());
-                return ret;
-            }
+            return String.Format(NavigateUrlFormatString, urlVal.ToArray());
         }
         /// <summary>
         /// Declared once before the rows so each row's assignment has an array to write into.
@@ -103,12 +100,10 @@ namespace EvbeDex.HyperControls
                 }
             }
 
-            {
-                string ret = String.Format(NavigateUrlFormatString, urlVal.ToArray());
-                // The URL sits inside a single-quoted script string, so it is passed through
-                // CleanUrl and script sanitizing before being written.
-                return String.Format("{0}_{1}[{2}] = '{3}';", gridname, UrlName, rowNum, XSSHelper.SanitizeForScript(CleanUrl(ret)));
-            }
+            string url = String.Format(NavigateUrlFormatString, urlVal.ToArray());
+            // The URL sits inside a single-quoted script string, so it is passed through
+            // CleanUrl and script sanitizing before being written.
+            return String.Format("{0}_{1}[{2}] = '{3}';", gridname, UrlName, rowNum, XSSHelper.SanitizeForScript(CleanUrl(url)));
         }
         /// <summary>
         /// Runs after all rows and hands the filled array to the grid's client object under the

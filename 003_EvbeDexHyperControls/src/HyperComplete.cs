@@ -49,9 +49,7 @@ namespace EvbeDex.HyperControls
             {
                 var jsonSerializer = new JavaScriptSerializer();
 
-                string json = jsonSerializer.Serialize(new HCOptions(WebService, WebServiceKey));
-
-                return json;
+                return jsonSerializer.Serialize(new HCOptions(WebService, WebServiceKey));
             }
         }
 

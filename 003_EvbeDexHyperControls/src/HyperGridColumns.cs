@@ -83,9 +83,7 @@ namespace EvbeDex.HyperControls
 			}
 			
 			//Get the formatted string
-			string returnStr = (bolState != null && (bool)bolState) ? "<span class='" + ActiveCSS + "'>" + ResourceManager.GetGlobalResourceString(ActiveGlobal)+ "</span>" : "<span class='" + InactiveCSS + "'>" + ResourceManager.GetGlobalResourceString(InactiveGlobal)+ "</span>";
-
-			return returnStr;
+			return (bolState != null && (bool)bolState) ? "<span class='" + ActiveCSS + "'>" + ResourceManager.GetGlobalResourceString(ActiveGlobal)+ "</span>" : "<span class='" + InactiveCSS + "'>" + ResourceManager.GetGlobalResourceString(InactiveGlobal)+ "</span>";
 		}
 	}
 	#endregion

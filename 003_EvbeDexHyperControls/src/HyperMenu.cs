@@ -118,7 +118,7 @@ namespace EvbeDex.HyperControls
         {
             // Calling GetPostBackEventReference registers the page's postback script. The returned
             // string itself is not used.
-            var eventTarget = this.Page.ClientScript.GetPostBackEventReference(this, "");
+            this.Page.ClientScript.GetPostBackEventReference(this, "");
 
             // The ClientID is used as the script key, so each menu instance registers one startup
             // script, keyed by its own id.

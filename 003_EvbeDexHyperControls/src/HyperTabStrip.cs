@@ -7,7 +7,6 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.Script.Serialization;
-using System.System_ExtensionMethods7BCA73B06BAB478aA3AC6AC60979BA25;
 
 namespace EvbeDex.HyperControls
 {

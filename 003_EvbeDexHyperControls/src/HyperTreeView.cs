@@ -104,11 +104,7 @@ namespace EvbeDex.HyperControls
 				nodes.BuildFunctionMap(Options.FunctionMap);
 				
 				var jsonSerializer = new JavaScriptSerializer();
-
-
-				string json = jsonSerializer.Serialize(Options);
-
-				return json;
+				return jsonSerializer.Serialize(Options);
 			}
 		}
 
@@ -188,14 +184,14 @@ namespace EvbeDex.HyperControls
 		{
 			if (eventArgument.StartsWithInvariant("lod="))
 			{
-				HyperTreeViewNode selectedHandler = FindMenuItemFromName(eventArgument.Substring(4));
-				OnExpanded(new TreeExpandedEventArgs(this, selectedHandler, eventArgument.Substring(4)));
+				HyperTreeViewNode node = FindMenuItemFromName(eventArgument.Substring(4));
+				OnExpanded(new TreeExpandedEventArgs(this, node, eventArgument.Substring(4)));
 			}
 			else
 			{
 				// Handle normal click postback
-				HyperTreeViewNode selectedHandler = FindMenuItemFromName(eventArgument);
-				OnClicked(new TreeClickedEventArgs(selectedHandler));
+				HyperTreeViewNode node = FindMenuItemFromName(eventArgument);
+				OnClicked(new TreeClickedEventArgs(node));
 			}
 		}
 

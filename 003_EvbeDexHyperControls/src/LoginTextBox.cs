@@ -16,9 +16,9 @@ namespace EvbeDex.HyperControls
 		public override void HighlightNotSetControl()
 		{
 			if (Direction ==System.Web.UI.WebControls.ContentDirection.RightToLeft)
-				mTextBox.BackColor = System.Drawing.Color.FromArgb(246,219,255);
+				TextBox.BackColor = System.Drawing.Color.FromArgb(246,219,255);
 			else
-				mTextBox.BackColor = System.Drawing.Color.FromArgb(246,251,207);
+				TextBox.BackColor = System.Drawing.Color.FromArgb(246,251,207);
 			((HyperPageView)Parent.Parent).IsCurrentDirty = true;
 		}
 	}

@@ -1,6 +1,5 @@
 using System.Web.UI.WebControls;
 using System.ComponentModel;
-using System.System_ExtensionMethods7BCA73B06BAB478aA3AC6AC60979BA25;
 
 namespace EvbeDex.HyperControls
 {

@@ -76,7 +76,7 @@ namespace EvbeDex.HyperControls
         /// </summary>
         [System.ComponentModel.Bindable(true)]
         [System.ComponentModel.Category("Appearance")]
-        [System.ComponentModel.DefaultValue((int)14)]
+        [System.ComponentModel.DefaultValue(14)]
         public int Columns
         {
             get
@@ -245,19 +245,11 @@ namespace EvbeDex.HyperControls
         public ContentDirection Direction { get; set; }
 
         /// <summary>
-        /// The textbox of the setting
-        /// </summary>
-        protected TextBox mTextBox
-        {
-            get { return TextBox; }
-        }
-
-        /// <summary>
         /// Shows that the setting still has no value by colouring its textbox
         /// </summary>
         public virtual void HighlightNotSetControl()
         {
-            mTextBox.BackColor = System.Drawing.Color.FromArgb(246, 251, 207);
+            TextBox.BackColor = System.Drawing.Color.FromArgb(246, 251, 207);
         }
 
         /// <summary>
