@@ -146,24 +146,24 @@ namespace EvbeDex.HyperControls
             // clientvalue is a custom attribute, written only when ClientValue has a value. It is
             // sanitized for attribute context, while Checkgroup on the checkbox and NavigateUrl
             // are written as they are.
-            string listLocation = string.Format("<li class='hmItem{1}{2}{3}' {5} id='{0}' style='z-index: {4}'>", ClientID, classes, Checkable ? " hmCheckable" : "", Checkable && Checked ? " hmChecked" : "", zIndex, ClientValue.HasValue() ? "clientvalue='" + XSSHelper.SanitizeForAttribute(ClientValue) + "'" : "");
+            string listItemTag = string.Format("<li class='hmItem{1}{2}{3}' {5} id='{0}' style='z-index: {4}'>", ClientID, classes, Checkable ? " hmCheckable" : "", Checkable && Checked ? " hmChecked" : "", zIndex, ClientValue.HasValue() ? "clientvalue='" + XSSHelper.SanitizeForAttribute(ClientValue) + "'" : "");
             // An item with children gets an arrow span, or a drop arrow in DropDownMode. The
             // hmChecked class is added only when the item is both checkable and checked.
-            string style = string.Format("<a class='hmA{4}' href='{1}'>{2}{0}{3}</a>", XSSHelper.SanitizeForHtml(text), NavigateUrl.HasValue() ? NavigateUrl : "#", Checkable ? string.Format("<div class='hmCheckbox'><input name='{0}_CB' group='{2}' type='checkbox'{1}></div>", ClientID, Checked ? "checked='checked'" : "", Checkgroup) : "", items.Count > 0 ? DropDownMode ? "&nbsp;<span class='hmDropArrow' ></span>" : "<span class='hmArrow' style='border: 0px;'></span>" : "", items.Count > 0 ? " hmHasChildren" : "");
+            string anchor = string.Format("<a class='hmA{4}' href='{1}'>{2}{0}{3}</a>", XSSHelper.SanitizeForHtml(text), NavigateUrl.HasValue() ? NavigateUrl : "#", Checkable ? string.Format("<div class='hmCheckbox'><input name='{0}_CB' group='{2}' type='checkbox'{1}></div>", ClientID, Checked ? "checked='checked'" : "", Checkgroup) : "", items.Count > 0 ? DropDownMode ? "&nbsp;<span class='hmDropArrow' ></span>" : "<span class='hmArrow' style='border: 0px;'></span>" : "", items.Count > 0 ? " hmHasChildren" : "");
 
             // A parent writes its submenu container before the anchor, so the nested list sits
             // inside the li ahead of the link.
             if (items.Count > 0)
             {
-                writer.WriteLine(listLocation);
+                writer.WriteLine(listItemTag);
                 // Children are written with the same zIndex as the parent.
                 RenderContainer(writer, zIndex);
-                writer.WriteLine(style);
+                writer.WriteLine(anchor);
                 writer.WriteLine("</li>");
             }
             else
             {
-                writer.WriteLine("{0}{1}</li>", listLocation, style);
+                writer.WriteLine("{0}{1}</li>", listItemTag, anchor);
             }
         }
 

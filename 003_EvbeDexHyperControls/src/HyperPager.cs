@@ -106,7 +106,7 @@ namespace EvbeDex.HyperControls
         /// Internal helper class to save control state.  This will be serialized and stored.
         /// If you add serialized properties, you must modify the [ToString] and [Parse] methods.
         /// </summary>
-        protected class cs
+        protected class PagerState
         {
             /// <summary>
             /// Currently selected page
@@ -139,20 +139,20 @@ namespace EvbeDex.HyperControls
             {
                 // Only the fields actually present are assigned. A shorter string leaves the later
                 // fields at their defaults.
-                string[] saTemp = s.Split('|');
-                for (int i = 0; i < saTemp.Length; i++)
+                string[] fields = s.Split('|');
+                for (int i = 0; i < fields.Length; i++)
                 {
                     switch (i)
                     {
-                        case 0: HyperGridControl = saTemp[i]; break;
-                        case 1: TotalPages = int.Parse(saTemp[i]); break;
+                        case 0: HyperGridControl = fields[i]; break;
+                        case 1: TotalPages = int.Parse(fields[i]); break;
                         // Any non-numeric field makes int.Parse throw, and the control state fails
                         // to load.
-                        case 2: CurrentPageIndex = int.Parse(saTemp[i]); break;
-                        case 3: PagesToShowInControl = int.Parse(saTemp[i]); break;
-                        case 4: ItemsPerPage = int.Parse(saTemp[i]); break;
+                        case 2: CurrentPageIndex = int.Parse(fields[i]); break;
+                        case 3: PagesToShowInControl = int.Parse(fields[i]); break;
+                        case 4: ItemsPerPage = int.Parse(fields[i]); break;
                         case 5:
-                            int n = int.Parse(saTemp[i]);
+                            int n = int.Parse(fields[i]);
                             // The mode travels as its integer value. A number outside the enum is
                             // cast without any check.
                             NavigateMode = (NavigateModes)n;
@@ -172,7 +172,7 @@ namespace EvbeDex.HyperControls
         /// <summary>
         /// serializeable data
         /// </summary>
-        protected cs csinstance = new cs();
+        protected PagerState pagerState = new PagerState();
 
         /// <summary>
         /// Recover pertinent values from the saved state
@@ -182,15 +182,15 @@ namespace EvbeDex.HyperControls
         {
             // A fresh instance is created first, so any field missing from the saved string falls
             // back to its default rather than keeping a value set earlier in this request.
-            csinstance = new cs();
-            csinstance.Parse(savedState as string);
+            pagerState = new PagerState();
+            pagerState.Parse(savedState as string);
         }
 
         protected override object SaveControlState()
         {
             // The state is saved as one delimited string in control state, because view state is
             // turned off in OnInit.
-            return csinstance.ToString();
+            return pagerState.ToString();
         }
 
         #region Attributes
@@ -202,8 +202,8 @@ namespace EvbeDex.HyperControls
         [Bindable(true)]
         public string HyperGridControl
         {
-            get { return csinstance.HyperGridControl; }
-            set { csinstance.HyperGridControl = value;}
+            get { return pagerState.HyperGridControl; }
+            set { pagerState.HyperGridControl = value;}
         }
 
         /// <summary>
@@ -214,8 +214,8 @@ namespace EvbeDex.HyperControls
         [Bindable(true)]
         public int TotalPages
         {
-            get { return csinstance.TotalPages; }
-            set { csinstance.TotalPages = value; }
+            get { return pagerState.TotalPages; }
+            set { pagerState.TotalPages = value; }
         }
 
         /// <summary>
@@ -226,8 +226,8 @@ namespace EvbeDex.HyperControls
         [Bindable(true)]
         public int CurrentPageIndex
         {
-            get { return csinstance.CurrentPageIndex; }
-            set { csinstance.CurrentPageIndex = value; }
+            get { return pagerState.CurrentPageIndex; }
+            set { pagerState.CurrentPageIndex = value; }
         }
 
         /// <summary>
@@ -238,8 +238,8 @@ namespace EvbeDex.HyperControls
         [Bindable(true)]
         public int PagesToShowInControl
         {
-            get { return csinstance.PagesToShowInControl; }
-            set { csinstance.PagesToShowInControl = value; }
+            get { return pagerState.PagesToShowInControl; }
+            set { pagerState.PagesToShowInControl = value; }
         }
 
         /// <summary>
@@ -250,8 +250,8 @@ namespace EvbeDex.HyperControls
         [Bindable(true)]
         public int ItemsPerPage
         {
-            get { return csinstance.ItemsPerPage; }
-            set { csinstance.ItemsPerPage = value; }
+            get { return pagerState.ItemsPerPage; }
+            set { pagerState.ItemsPerPage = value; }
         }
 
         /// <summary>
@@ -261,8 +261,8 @@ namespace EvbeDex.HyperControls
         [Bindable(true)]
         public NavigateModes NavigateMode
         {
-            get { return csinstance.NavigateMode; }
-            set { csinstance.NavigateMode = value; }
+            get { return pagerState.NavigateMode; }
+            set { pagerState.NavigateMode = value; }
         }
         #endregion
 
@@ -377,15 +377,15 @@ namespace EvbeDex.HyperControls
         {
             // The postback argument has the form "p=<index>" or "p=refresh". Anything else is
             // ignored and no event is raised.
-            string[] saTemp = eventArgument.Split('=');
+            string[] parts = eventArgument.Split('=');
 
-            if (saTemp[0] == "p" && saTemp.Length > 1)
+            if (parts[0] == "p" && parts.Length > 1)
             {
                 // "refresh" keeps the current page index but still marks the grid as changed and
                 // raises PageChanged. A non-numeric value other than refresh makes int.Parse
                 // throw.
-                if (saTemp[1].ToLower() != "refresh")
-                    CurrentPageIndex = int.Parse(saTemp[1]);
+                if (parts[1].ToLower() != "refresh")
+                    CurrentPageIndex = int.Parse(parts[1]);
 
                 // The grid is located by the id stored in HyperGridControl. If no grid is found,
                 // the pager still raises its event.
@@ -625,7 +625,7 @@ namespace EvbeDex.HyperControls
 
             // The writer's indent is set to 0 while drawing so that the pager markup has no added
             // tabs. It is restored afterwards.
-            int iTmp = output.Indent;
+            int savedIndent = output.Indent;
             output.Indent = 0;
 
             if (PortalRenderMode == true)
@@ -655,7 +655,7 @@ namespace EvbeDex.HyperControls
             }
 
             NewLine(output);
-            output.Indent = iTmp;
+            output.Indent = savedIndent;
             output.WriteLine();
         }
 

@@ -105,7 +105,7 @@ namespace EvbeDex.HyperControls
 
         private void RenderVertical(HtmlTextWriter writer)
         {
-            bool isLastPane = false;
+            bool lastPaneResizable = false;
             List<HyperPane> panes = GetVisiblePanes();
             foreach (HyperPane pane in panes)
             {
@@ -113,7 +113,7 @@ namespace EvbeDex.HyperControls
                 writer.Indent++;
                 // Only the flag of the final visible pane survives the loop, so the exception
                 // means exactly "the last pane is resizable", raised after all rows were written.
-                isLastPane = pane.Resizable;
+                lastPaneResizable = pane.Resizable;
                 string style = "";
                 // A Height of 0 means no explicit height, so no style is emitted and the table
                 // sizes the row.
@@ -128,18 +128,18 @@ namespace EvbeDex.HyperControls
             }
             // A resizable pane needs a following pane to resize against, so the final one may not
             // be resizable.
-            if (isLastPane) { throw new Exception("The last HyperPane can not be resizable"); }
+            if (lastPaneResizable) { throw new Exception("The last HyperPane can not be resizable"); }
         }
 
         private void RenderHorizontal(HtmlTextWriter writer)
         {
-            bool isLastPane = false;
+            bool lastPaneResizable = false;
             List<HyperPane> panes = GetVisiblePanes();
             writer.WriteLine("<tr>");
             writer.Indent++;
             foreach (HyperPane pane in panes)
             {
-                isLastPane = pane.Resizable;
+                lastPaneResizable = pane.Resizable;
                 string style = "";
                 // A Width of 0 leaves the column width to the table layout.
                 if (pane.Width != 0) { style += String.Format("width:{0}px", pane.Width); }
@@ -149,7 +149,7 @@ namespace EvbeDex.HyperControls
                 writer.Indent--;
                 writer.WriteLine("</td>");
             }
-            if (isLastPane) { throw new Exception("The last HyperPane can not be resizable"); }
+            if (lastPaneResizable) { throw new Exception("The last HyperPane can not be resizable"); }
             writer.Indent--;
             writer.WriteLine("</tr>");
         }

@@ -40,7 +40,7 @@ namespace EvbeDex.HyperControls
         public string SelectedTabID { get { return SelectedTab.Value; }  }
         public HyperTabStripOptions Options { get; set; }
         public string MultiPageID { get; set; }
-        HyperMultiPage _mp;
+        HyperMultiPage _multiPage;
         /// <summary>
         /// Resolved lazily by searching the whole page tree for a HyperMultiPage whose ID equals
         /// MultiPageID; null when none matches.
@@ -49,13 +49,13 @@ namespace EvbeDex.HyperControls
         {
             get
             {
-                if (_mp == null)
-                    _mp = FindMultiPageClientID(this.Page.Controls);
-                return _mp;
+                if (_multiPage == null)
+                    _multiPage = FindMultiPage(this.Page.Controls);
+                return _multiPage;
             }
             set
             {
-                _mp = value;
+                _multiPage = value;
                 this.MultiPageID = value.ID;
             }
         }
@@ -104,14 +104,14 @@ namespace EvbeDex.HyperControls
         /// Depth-first search returning the first match; cost grows with the size of the control
         /// tree.
         /// </summary>
-        private HyperMultiPage FindMultiPageClientID(ControlCollection cc)
+        private HyperMultiPage FindMultiPage(ControlCollection cc)
         {
             foreach (Control c in cc)
             {
                 if (c is HyperMultiPage && c.ID == this.MultiPageID)
                     return c as HyperMultiPage;
                 
-                HyperMultiPage x = FindMultiPageClientID(c.Controls);
+                HyperMultiPage x = FindMultiPage(c.Controls);
                 if (x != null)
                     return x;
             }

@@ -182,34 +182,34 @@ namespace EvbeDex.HyperControls
 		{
 			// Only visible nodes are collected first so that first and last are decided among the
 			// nodes that will actually be drawn.
-			List<HyperTreeViewNode> nArr = new List<HyperTreeViewNode>();
+			List<HyperTreeViewNode> visibleNodes = new List<HyperTreeViewNode>();
 			foreach (HyperTreeViewNode tn in List)
 			{
 				if (tn.Visible)
 				{
-					nArr.Add(tn);
+					visibleNodes.Add(tn);
 				}
 			}
 			
-			foreach (HyperTreeViewNode tn in nArr)
+			foreach (HyperTreeViewNode tn in visibleNodes)
 			{
 				// Line style passed to the node: 2 for the last visible node, 0 for the first node
 				// at the tree's top level, 1 otherwise, and -1 when the tree draws no lines. A
 				// single visible node counts as last.
-				int isLast = 1;
-				int currentIndex = nArr.IndexOf(tn);
-				if (currentIndex == nArr.Count - 1) {
-					isLast = 2;
+				int lineStyle = 1;
+				int currentIndex = visibleNodes.IndexOf(tn);
+				if (currentIndex == visibleNodes.Count - 1) {
+					lineStyle = 2;
 				} else if (currentIndex == 0 && Parent == RootTree) {
-					isLast = 0;
+					lineStyle = 0;
 				}
 
 				if (RootTree != null && RootTree.Options.NoLines)
 				{
-					isLast = -1;
+					lineStyle = -1;
 				}
 
-				tn.Render(writer, isLast);
+				tn.Render(writer, lineStyle);
 			}
 		}
 

@@ -499,30 +499,28 @@ namespace EvbeDex.HyperControls
         /// </summary>
         internal static void AddTranslationControls(TableCell colSetting, TextBox TextBox, Page Page, string VirtualAppPath)
         {
-            {
-                LinkButton lb1 = new LinkButton();
-                lb1.Text = "<span class='icon icon-translate2'></span>";
-                lb1.CssClass = "inline-icon";
-                // The client id is embedded in the onclick script so the popup works on this
-                // setting's textbox.
-                lb1.Attributes.Add("onclick", string.Format("ShowTranslationTokens('{0}'); return false;", TextBox.ClientID));
+            LinkButton tokensButton = new LinkButton();
+            tokensButton.Text = "<span class='icon icon-translate2'></span>";
+            tokensButton.CssClass = "inline-icon";
+            // The client id is embedded in the onclick script so the popup works on this
+            // setting's textbox.
+            tokensButton.Attributes.Add("onclick", string.Format("ShowTranslationTokens('{0}'); return false;", TextBox.ClientID));
 
-                LinkButton lb = new LinkButton();
-                lb.Text = "<span class='icon icon-newticket'></span>";
-                lb.Attributes.Add("onclick", string.Format("ShowNewTranslationToken('{0}'); return false;", TextBox.ClientID));
-                lb.CssClass = "inline-icon";
+            LinkButton newTokenButton = new LinkButton();
+            newTokenButton.Text = "<span class='icon icon-newticket'></span>";
+            newTokenButton.Attributes.Add("onclick", string.Format("ShowNewTranslationToken('{0}'); return false;", TextBox.ClientID));
+            newTokenButton.CssClass = "inline-icon";
 
-                colSetting.Controls.Add(lb1);
-                colSetting.Controls.Add(lb);
+            colSetting.Controls.Add(tokensButton);
+            colSetting.Controls.Add(newTokenButton);
 
-                string script = string.Format(@"function ShowTranslationTokens(element)
+            string script = string.Format(@"function ShowTranslationTokens(element)
                 {{ SpawnHyperWindowWithElement('{0}UserControls/Popups/frmInsertTranslatableToken.aspx', 500, 350, null, $get(element)); }}
                 function ShowNewTranslationToken(element)
                 {{ SpawnHyperWindowWithElement('{0}UserControls/Popups/frmAddTranslatableString.aspx?mode=insert', 500, 350, null, $get(element)); }}", VirtualAppPath);
-                // Registered under a fixed key, so several instances on one page emit the
-                // functions only once.
-                Page.ClientScript.RegisterClientScriptBlock(typeof(TextSettingEx), "translatabletokens", script, true);
-            }
+            // Registered under a fixed key, so several instances on one page emit the
+            // functions only once.
+            Page.ClientScript.RegisterClientScriptBlock(typeof(TextSettingEx), "translatabletokens", script, true);
         }
     }
 

@@ -241,9 +241,9 @@ namespace EvbeDex.HyperControls.HyperChart
             // This flag only matters for area and radar series. It keeps later stacked series
             // opaque, because a stacked series does not overlap the earlier ones.
             var stackedSeries = definition.ChartType == SeriesChartType.StackedArea || definition.ChartType == SeriesChartType.StackedArea100 || definition.ChartType == SeriesChartType.Range || definition.ChartType == SeriesChartType.SplineRange ||
-                                definition.ChartType == SeriesChartType.StackedBar || definition.ChartType == SeriesChartType.StackedBar100 || definition.ChartType == SeriesChartType.StackedColumn || definition.ChartType == SeriesChartType.StackedColumn100 || definition.ChartType == SeriesChartType.RangeBar ? true : false;
+                                definition.ChartType == SeriesChartType.StackedBar || definition.ChartType == SeriesChartType.StackedBar100 || definition.ChartType == SeriesChartType.StackedColumn || definition.ChartType == SeriesChartType.StackedColumn100 || definition.ChartType == SeriesChartType.RangeBar;
 
-            System.Web.UI.DataVisualization.Charting.Series currentSeries = new System.Web.UI.DataVisualization.Charting.Series(definition.SeriesName);
+            Series currentSeries = new Series(definition.SeriesName);
             currentSeries.ChartType = definition.ChartType;
             currentSeries.IsVisibleInLegend = true;
             currentSeries.YAxisType = chartAxis == chartArea.AxisY2 ? AxisType.Secondary : AxisType.Primary;
@@ -470,8 +470,8 @@ namespace EvbeDex.HyperControls.HyperChart
                     }
                     else
                     {
-                        var axLabelPo = currentSeries.Points.AddY(dataPoints[0]);
-                        var axLabelPoint = currentSeries.Points[axLabelPo];
+                        var pointIndex = currentSeries.Points.AddY(dataPoints[0]);
+                        var axLabelPoint = currentSeries.Points[pointIndex];
                         axLabelPoint.AxisLabel = definition.LabelFunc(line);
                         // The point's Y values are replaced with every value from DataFuncs, not
                         // just the first. For bubbles, the second value is also shown as the
@@ -524,9 +524,9 @@ namespace EvbeDex.HyperControls.HyperChart
         /// </summary>
         /// <typeparam name="T">The type for each definition</typeparam>
         /// <param name="definitions">List of definitions to add to this chart</param>
-        public List<System.Web.UI.DataVisualization.Charting.Series> AddSeries<T>(IEnumerable<SeriesDataDefinition<T>> definitions)
+        public List<Series> AddSeries<T>(IEnumerable<SeriesDataDefinition<T>> definitions)
         {
-            var result = new List<System.Web.UI.DataVisualization.Charting.Series>();
+            var result = new List<Series>();
             foreach (var seriesDefinition in definitions)
                 result.Add(AddSeries(seriesDefinition));
             return result;
@@ -542,9 +542,9 @@ namespace EvbeDex.HyperControls.HyperChart
             if (ChartDimensions.Width > 400)
                 len = 26;
 
-            var tmp = TextHelper.SizeDownString(s, len);
-            if (tmp.Length + 1 < s.Length)
-                s = tmp + "...";
+            var shortened = TextHelper.SizeDownString(s, len);
+            if (shortened.Length + 1 < s.Length)
+                s = shortened + "...";
 
             return s;
         }
@@ -562,11 +562,11 @@ namespace EvbeDex.HyperControls.HyperChart
             // per-point colour rules are skipped.
             if (IsHistogramMode)
             {
-                Color c200 = Color.FromArgb(85, 85, 85);
-                chartArea.AxisY.TitleForeColor = c200;
-                chartArea.AxisY.LabelStyle.ForeColor = c200;
-                chartArea.AxisY2.TitleForeColor = c200;
-                chartArea.AxisY2.LabelStyle.ForeColor = c200;
+                Color neutralGrey = Color.FromArgb(85, 85, 85);
+                chartArea.AxisY.TitleForeColor = neutralGrey;
+                chartArea.AxisY.LabelStyle.ForeColor = neutralGrey;
+                chartArea.AxisY2.TitleForeColor = neutralGrey;
+                chartArea.AxisY2.LabelStyle.ForeColor = neutralGrey;
             }
             else
             {
@@ -592,15 +592,15 @@ namespace EvbeDex.HyperControls.HyperChart
                 // series colour set in AddSeries.
                 if (SeriesNamesPerAxis[0].Count > 1)
                 {
-                    var c200 = Color.FromArgb(85, 85, 85);
-                    chartArea.AxisY.TitleForeColor = c200;
-                    chartArea.AxisY.LabelStyle.ForeColor = c200;
+                    var neutralGrey = Color.FromArgb(85, 85, 85);
+                    chartArea.AxisY.TitleForeColor = neutralGrey;
+                    chartArea.AxisY.LabelStyle.ForeColor = neutralGrey;
                 }
                 if (SeriesNamesPerAxis[1].Count > 1)
                 {
-                    var c200 = Color.FromArgb(85, 85, 85);
-                    chartArea.AxisY2.TitleForeColor = c200;
-                    chartArea.AxisY2.LabelStyle.ForeColor = c200;
+                    var neutralGrey = Color.FromArgb(85, 85, 85);
+                    chartArea.AxisY2.TitleForeColor = neutralGrey;
+                    chartArea.AxisY2.LabelStyle.ForeColor = neutralGrey;
                 }
                 chartArea.AxisY.IsReversed = ReverseYAxis;
                 chartArea.AxisY.IsStartedFromZero = YAxisStartsFromZero;
@@ -659,11 +659,10 @@ namespace EvbeDex.HyperControls.HyperChart
 
             FinalCleanup();
 
-            string sFilename = specificFilename;
-            string sPath = System.IO.Path.Combine(path, sFilename);
+            string sPath = System.IO.Path.Combine(path, specificFilename);
             chartControl.SaveImage(sPath);
 
-            return sFilename;
+            return specificFilename;
         }
 
         /// <summary>
