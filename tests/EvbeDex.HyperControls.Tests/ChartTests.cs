@@ -22,7 +22,7 @@ namespace EvbeDex.HyperControls.Tests
         private static readonly string[] Months = { "January", "February", "March" };
 
         [Fact]
-        public void H9_SeriesHistogramAndImage()
+        public void SeriesHistogramAndImage()
         {
             using (var chart = new ChartUnderTest())
             {

@@ -41,7 +41,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H1_SettingsRenderAndValidate()
+        public void SettingsRenderAndValidate()
         {
             string page = SiteFixture.Text(site.Send("GET", "Controls.aspx", user: null));
             Assert.Contains("<td id=\"Name_Label\" class=\"Indent Fixed\">Name</td><td id=\"Name_Setting\" class=\"Setting\"><input type=\"text\" name=\"Name_SettingText\"", page);
@@ -67,7 +67,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H2_ValidatedInputs()
+        public void ValidatedInputs()
         {
             string page = SiteFixture.Text(site.Send("GET", "Validated.aspx", user: null));
             Assert.Contains("<input type=\"password\" name=\"Confirm_txt\" id=\"Confirm_txt\" autocomplete=\"off\" />", page);
@@ -81,7 +81,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H3_TabStripKeepsAndShowsTheSelectedTab()
+        public void TabStripKeepsAndShowsTheSelectedTab()
         {
             string page = SiteFixture.Text(site.Send("GET", "Controls.aspx", user: null));
             Assert.Contains("<li class='htsItem  htsFirst htsSelected' id='Tabs_SettingsTab'>", page);
@@ -97,7 +97,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H4_MenuRendersItemsAndRaisesClicked()
+        public void MenuRendersItemsAndRaisesClicked()
         {
             string page = SiteFixture.Text(site.Send("GET", "Controls.aspx", user: null));
             Assert.Contains("<li class='hmItem hmFirst'  id='Menu_Open' style='z-index: 800'><a class='hmA' href='#'>Open</a></li>", page);
@@ -106,7 +106,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H5_TreeViewRendersNodesAndRaisesEvents()
+        public void TreeViewRendersNodesAndRaisesEvents()
         {
             string page = SiteFixture.Text(site.Send("GET", "Tree.aspx", user: null));
             int root = page.IndexOf("<li class='htvNode htvLast htvHasChildren' id='Tree_htv0'>");
@@ -123,7 +123,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H6_SplitterRendersPanesAndSizes()
+        public void SplitterRendersPanesAndSizes()
         {
             string page = SiteFixture.Text(site.Send("GET", "Parts.aspx", user: null));
             Assert.Contains("<td class='hsHorizontal ' id='Split_Left' style='width:200px'>", page);
@@ -133,7 +133,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H7_GridAndPager()
+        public void GridAndPager()
         {
             string page = SiteFixture.Text(site.Send("GET", "Grid.aspx", user: null));
             Assert.Contains("<th class='CheckBoxColumn'><input type=\"checkbox\" /></th><th class=''>Name</th>", page);
@@ -156,7 +156,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H8_ButtonsAndSmallParts()
+        public void ButtonsAndSmallParts()
         {
             string page = SiteFixture.Text(site.Send("GET", "Parts.aspx", user: null));
             Assert.Contains("<a id=\"Go\" class=\"inline-button\" target=\"_self\" href=\"#\" tabindex='0' onclick=\" __doPostBack('Go',''); return false;\">Go</a>", page);
@@ -171,7 +171,7 @@ namespace EvbeDex.HyperControls.Tests
         }
 
         [Fact]
-        public void H10_JsonResponsesAreCompressed()
+        public void JsonResponsesAreCompressed()
         {
             var json = site.Send("POST", "Controls.aspx", "{}", user: null, contentType: "application/json", acceptEncoding: "gzip");
             Assert.Equal("gzip", string.Join(",", json.Content.Headers.ContentEncoding));
