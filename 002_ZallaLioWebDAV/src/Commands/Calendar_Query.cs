@@ -41,7 +41,7 @@ namespace ZallaLio.WebDAV.Commands
                 // client XML, and a DTD is refused.
                 xtr.XmlResolver = null;
                 xtr.DtdProcessing = DtdProcessing.Prohibit;
-                var testParse = new DelegatedXmlParser(xtr2 =>
+                var parser = new DelegatedXmlParser(xtr2 =>
                 {
                     switch (xtr2.LocalName.ToLowerInvariant())
                     {
@@ -60,7 +60,7 @@ namespace ZallaLio.WebDAV.Commands
                     }
                     return false;
                 });
-                testParse.Parse(xtr);
+                parser.Parse(xtr);
             }
             // A missing prop or filter element means a bad request, raised before Process runs.
             if (requestedProperties == null || filter == null)

@@ -85,13 +85,13 @@ namespace ZallaLio.WebDAV.Commands
                 {
                     if (xtrInner.IsEmptyElement)
                         return false;
-                    WebDAVProperty wXP = new WebDAVProperty(xtrInner.LocalName, xtrInner.NamespaceURI, "");
-                    var thisProp = ParseRequestedProperties(xtrInner, xtrInner.LocalName);
-                    foreach (WebDAVProperty thisItem in thisProp)
+                    WebDAVProperty property = new WebDAVProperty(xtrInner.LocalName, xtrInner.NamespaceURI, "");
+                    var subProperties = ParseRequestedProperties(xtrInner, xtrInner.LocalName);
+                    foreach (WebDAVProperty subProperty in subProperties)
                     {
-                        wXP.SubProperties.Add(thisItem);
+                        property.SubProperties.Add(subProperty);
                     }
-                    requestedProperties.Add(wXP);
+                    requestedProperties.Add(property);
                     return false;
                 });
 
